@@ -288,7 +288,7 @@ namespace MidaRo.DelusReach {
             tType.Logit(LogLevel.Debug, "", "LaunchTorpedo:",
                 IdLibrary.LogDocDepth.MODERATE);
             Torpedo tTorp = new Torpedo(this.mShipImageLocCenter, 
-                true, Utility.mTextureList.GetTexture2D("torpedostrip"), "torpedostrip.png", "XML\\torpedostrip.xml", 
+                true, Utility.mTextureList.GetTexture2D("torpedostrip"), "torpedostrip.png", "XML/torpedostrip.xml", 
                 aToList, aTargetId, 
                 true, tNumTorps, 10, 
                 aDisplay

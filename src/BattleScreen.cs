@@ -2,8 +2,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using MidaRo.QuadaTor;
-using MidaRo.BribeVan;
+using MidaRo.ScLib;
+using MidaRo.ScXnaLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -160,7 +160,7 @@ namespace MidaRo.DelusReach {
             string aStarUse = StarItem.PlanetTypeToTxContent(mStar.PlanetTypeValue, true);
             mPlanetImage = Utility.mTextureList.GetTexture2D(aStarUse);
             // The planet is drawn on the side of its owner. It is lower left when the attacker
-            // owns the star and lower right otherwise, with megacity and gold images pulled in
+            // owns the star and lower right otherwise, with megacity and gaia images pulled in
             // further.
             if (mStar.Owner == mAtk.Side) {
                 mPlanetLoc = new Vector2(0, 500 - 0);
@@ -170,7 +170,7 @@ namespace MidaRo.DelusReach {
                 if (mStar.PlanetTypeValue == StarItem.PlanetType.MEGACITY) {
                     mPlanetLoc.X -= 40;
                     mPlanetLoc.Y -= 40;
-                } else if (mStar.PlanetTypeValue == StarItem.PlanetType.GOLD) {
+                } else if (mStar.PlanetTypeValue == StarItem.PlanetType.GAIA) {
                     mPlanetLoc.X -= 30;
                     mPlanetLoc.Y -= 30;
                 }
@@ -536,7 +536,7 @@ namespace MidaRo.DelusReach {
             Scenario aCurScen = Utility.mScenarioList.GetCurScenario();
             // On easy complexity, missing class info shows a single "Tech Level Unknown".
             // Otherwise each field is shown as Unknown, while current HP is still shown.
-            if (aCurScen.Parameters.Complexity == ScenarioParameters.Complexities.Easy) {
+            if (aCurScen.Parameters.Complexity == ScenParam.ComplexityLevel.Basic) {
                 if (aSci == null) {
                     aTmpStr = "Tech Level Unknown";
                 } else {

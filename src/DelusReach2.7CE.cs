@@ -8,7 +8,6 @@ namespace MidaRo.DelusReach
     using System.Diagnostics;
     using System.IO;
     using System.Text;
-    using System.Windows.Forms;
     using System.Xml;
     using System.Xml.Serialization;
     using Microsoft.Xna.Framework;

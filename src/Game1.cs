@@ -73,10 +73,8 @@ namespace MidaRo.DelusReach {
             logger.Info("Initialize:2: GameWindow= " + Window.ClientBounds);
 
 
-            // The XNA window is wrapped as a Windows Forms control so it can be placed at (4,3) on
-            // the desktop.
-            System.Windows.Forms.Control winForm = System.Windows.Forms.Control.FromHandle(Window.Handle);
-            winForm.Location = new System.Drawing.Point(4, 3);
+            // The game window is placed at (4,3) on the desktop.
+            Window.Position = new Point(4, 3);
             logger.Info("Initialize:3: (After) GameWindow= " + Window.ClientBounds);
 
         }
@@ -88,7 +86,7 @@ namespace MidaRo.DelusReach {
         private bool ReadListsFromXml() {
             Utility.mHelpList = new HelpList();
             logger.Info("ReadListsFromXml: mFontList cnt=" + Utility.mFontList.GetCount());
-            bool result = Utility.mHelpList.ReadFile("XML\\help.xml", Utility.mFontList, Utility.mTextureList);
+            bool result = Utility.mHelpList.ReadFile("XML/help.xml", Utility.mFontList, Utility.mTextureList);
             if (result == false) {
                 logger.Error("ReadListsFromXml: Read help.xml failed, returning false");
                 return false;
@@ -330,7 +328,7 @@ namespace MidaRo.DelusReach {
 
             // The path is relative to the working directory, not the executable folder.
             // Directory.GetFiles gives no set order, so nothing may depend on texture order.
-            string[] files = Directory.GetFiles(@".\Content\Textures", "*.xnb");
+            string[] files = Directory.GetFiles("./Content/Textures", "*.xnb");
             foreach (String file in files) {
                 // Reduces a file path to the bare content name that GetTexture2D expects, for
                 // example "white".
@@ -939,9 +937,9 @@ namespace MidaRo.DelusReach {
         protected override void Draw(GameTime gameTime) {
             GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Black);
 
-            // With FrontToBack, sprites are drawn in layer-depth order, not call order. Whether
-            // the menu bar appears over a screen depends on the depths each one uses.
-            spriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.AlphaBlend);
+            // Sprites are drawn in call order: the screens draw everything at the same layer depth,
+            // which MonoGame's depth sort does not keep in order. The menu bar is drawn last, over the screen.
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             switch (Utility.mCurrentScreen) {
                 case Utility.GameScreen.ABOUT:
@@ -993,7 +991,7 @@ namespace MidaRo.DelusReach {
         /// The looping music is stopped before the base class shuts down. It is skipped if loading
         /// never created it.
         /// </summary>
-        protected override void OnExiting(object sender, EventArgs args) {
+        protected override void OnExiting(object sender, ExitingEventArgs args) {
             logger.Info("OnExiting: start");
             if (Utility.mMainMusicInstance != null)
                 Utility.mMainMusicInstance.Stop();

@@ -1,6 +1,5 @@
 using System;
 
-using MidaRo.XnaUtilities;
 using MidaRo.ScLib;
 using NLog;
 

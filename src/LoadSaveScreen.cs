@@ -300,7 +300,7 @@ namespace MidaRo.DelusReach
 
         // The path is relative to the working directory. GetFiles throws if the Scenarios folder
         // is missing.
-        string[] lFiles = Directory.GetFiles(@".\Scenarios", "*.sav");
+        string[] lFiles = Directory.GetFiles("./Scenarios", "*.sav");
         for (int i = 0; i < lFiles.Length; i++)
         {
             DateTime t = File.GetLastWriteTime(lFiles[i]);
@@ -489,7 +489,7 @@ namespace MidaRo.DelusReach
         lFilename             = lStr.Substring(lWork) + ".sav";
 
         Scenario newScenario  = new Scenario();
-        if (!newScenario.ReadFile(".\\Scenarios\\" + lFilename))
+        if (!newScenario.ReadFile("./Scenarios/" + lFilename))
         {
           logger.Error("LoadScenarioFromFile: Failed to read '" + lFilename + "'");
           mStatusBar.SetText("Unable to read saved game '" + lFilename + "'", Color.Red);
@@ -553,7 +553,7 @@ namespace MidaRo.DelusReach
         Utility.SaveToScenario(lScenario.Parameters, lScenario.EventListValue, lScenario.TechDefsValue, newScenario);
 
         logger.Info(CLASS_NAME + ".SaveScenarioToFile: new filename='" + lFilename + "'");
-        if (!newScenario.WriteFile(@".\Scenarios\" + lFilename))
+        if (!newScenario.WriteFile("./Scenarios/" + lFilename))
         {
           logger.Error("SaveScenarioToFile: Failed to write '" + lFilename + "'");
           mStatusBar.SetText("Unable to write saved game '" + lFilename + "'", Color.Red);

@@ -456,7 +456,7 @@ namespace MidaRo.DelusReach {
             mFleet = aFleet;
             // A fresh fleetstrip sprite is always built at aDispPos, replacing any earlier one.
             // aFleet must not be null, since SetCurrentSprite reads its fields.
-            mSprite = new GmMultiSprite(new Vector2(mDispPos.X, mDispPos.Y), true, Utility.mTextureList.GetTexture2D("fleetstrip"), "fleetstrip.png", "XML\\fleetstrip.xml" );
+            mSprite = new GmMultiSprite(new Vector2(mDispPos.X, mDispPos.Y), true, Utility.mTextureList.GetTexture2D("fleetstrip"), "fleetstrip.png", "XML/fleetstrip.xml" );
             SetCurrentSprite(aFleet);
         }
 
@@ -468,7 +468,7 @@ namespace MidaRo.DelusReach {
 			// through either object reach the same fleet.
 			mFleet = from.mFleet;
 			if (from.mSprite == null) {
-				mSprite = new GmMultiSprite(new Vector2(mDispPos.X, mDispPos.Y), true, Utility.mTextureList.GetTexture2D("fleetstrip"), "fleetstrip.png", "XML\\fleetstrip.xml");
+				mSprite = new GmMultiSprite(new Vector2(mDispPos.X, mDispPos.Y), true, Utility.mTextureList.GetTexture2D("fleetstrip"), "fleetstrip.png", "XML/fleetstrip.xml");
 			} else {
 				mSprite = new GmMultiSprite(from.mSprite); // Create a new one on purpose, so we have our own version.
 			}

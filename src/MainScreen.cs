@@ -438,7 +438,7 @@ namespace MidaRo.DelusReach
 
             DoProduction(curPlayer, out totTechPoints);
 
-            if (curScenario.Parameters.Complexity != ScenParam.ComplexityLevel.Beginner)
+            if (curScenario.Parameters.Complexity != ScenParam.ComplexityLevel.Basic)
             {
                 String techs = null;
                 curPlayer.ProdMessageL.Add("");
@@ -1530,7 +1530,7 @@ namespace MidaRo.DelusReach
                 Vector2 dispPos = MainDisplayFleet.DetermineDispPos(curFleet, Utility.mStList);
                 Vector2 destPos = Utility.MapToScreenPos(curFleet.DestPos);
                 GmMultiSprite aMultiSprite = new GmMultiSprite(dispPos, true, Utility.mTextureList.GetTexture2D
-                    ("fleetstrip"), "fleetstrip.png", "XML\\fleetstrip.xml");
+                    ("fleetstrip"), "fleetstrip.png", "XML/fleetstrip.xml");
                 MainDisplayFleet mdf = new MainDisplayFleet(curFleet, dispPos, aMultiSprite, curFleet.FleetID,
                     destPos);
                 mDisplayFleetList.AddItem(mdf);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
-using IdLibrary;
+using static IdLibrary;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using NLog;
@@ -230,7 +230,7 @@ namespace MidaRo.DelusReach
          {
          // Returns an empty string when the level is not enabled, so the text is never built
          // unless it will be logged.
-         if ( !IdLibrary.IdLibrary.WithinLoggerLevel( logger, aLevel ) )
+         if ( !IdLibrary.WithinLoggerLevel( logger, aLevel ) )
             return "";
 
          StringBuilder sr = new StringBuilder( );
@@ -459,8 +459,8 @@ namespace MidaRo.DelusReach
          for ( int i = 0; i < curSc.EventListValue.GetCount( ); ++i )
             {
             EventItem eItem = curSc.EventListValue.GetItem( i );
-            // Only SHIPARRIVE events that are not yet completed count as ships on the way.
-            if ( eItem.EType != EventItem.EventType.SHIPARRIVE || eItem.ECompleted )
+            // Only ADDFLEETS and ADDFLEETSNEARBY events that are not yet completed count as ships on the way.
+            if ( ( eItem.EType != EventItem.EVENTTYPE.ADDFLEETS && eItem.EType != EventItem.EVENTTYPE.ADDFLEETSNEARBY ) || eItem.ECompleted )
                continue;
             FleetList fl = eItem.Eflist;
             for ( int j = 0; j < fl.GetCount( ); ++j )

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.IO;
 using NLog;
 using LogDocDepth = IdLibrary.LogDocDepth;
-using ScLib;
 
 namespace MidaRo.DelusReach
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MidaRo.IdLibrary;
+using static IdLibrary;
 using System.Xml.Serialization;
 using System.IO;
 using System.Text;
@@ -223,7 +223,7 @@ namespace MidaRo.DelusReach
 			extTech = GetTechTypeLevel(aTType,aNextLevel);
 			if (extTech == null)
 			{ // Look for backup tech def, move definition
-				if ((aTType == TechDefItem.TechType.COMBAT) ||
+				if ((aTType == TechDefItem.TechType.ATK) ||
 					(aTType == TechDefItem.TechType.DEF) ||
 					(aTType == TechDefItem.TechType.MOVE))
 				{

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using ScLib;
-using MapLib;
 using NLog;
 
 namespace MidaRo.DelusReach

@@ -8,7 +8,6 @@ using rXmlSerializer = System.Xml.Serialization.XmlSerializer;
 using NLog;
 
 using MidaRo.ScLib;
-using MidaRo.XnaUtilities;
 
 namespace MidaRo.DelusReach
 {

@@ -203,7 +203,7 @@ namespace MidaRo.DelusReach
 
         private void LoadExistingClasses(Player.SideColor aSide)
         {
-            ScenarioItem theScenario = Utility.mScenarioList.GetCurScenario();
+            Scenario theScenario = Utility.mScenarioList.GetCurScenario();
             List<String> textTexts = new List<String>();
 
             int i;

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.IO;
@@ -252,7 +251,7 @@ namespace MidaRo.DelusReach
       Utility.mScenarioList.Reset();
       // The path is relative to the working directory; unreadable files are logged and skipped
       // rather than stopping the load.
-      string[] files = System.IO.Directory.GetFiles(".\\Scenarios", "*.sce");
+      string[] files = System.IO.Directory.GetFiles("./Scenarios", "*.sce");
       // read each file
       for (int i = 0; i < files.Length; i++)
       {

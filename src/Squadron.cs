@@ -254,7 +254,7 @@ namespace MidaRo.DelusReach
       { return Utility.mTextureList.GetTexture2D( "error" );
       }
       // Any facing other than LEFT gets the right-facing image.
-      if (aFacing == Fleet.Facing.LEFT)
+      if (aFacing == Fleet.Facing.L)
       { return tShip.LShipImage;
       }
       return tShip.RShipImage;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using NLog;
 
 namespace MidaRo {
-    using Common;
     namespace DelusReach {
         [Serializable()]
         public class WorkingValues {
