@@ -16,11 +16,16 @@ namespace MidaRo.DelusReach.Tests {
     /// </summary>
     public class GameFixture : IDisposable {
         public Game1 Game { get; }
+        // What the first frame showed: the screen, and the command of each File menu item (null if inactive).
+        public Utility.GameScreen StartScreen { get; }
+        public string[] StartFileCommands { get; }
 
         public GameFixture() {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Game = new Game1();
             Game.RunOneFrame();
+            StartScreen = Utility.mCurrentScreen;
+            StartFileCommands = new string[] { MenuCommand(0, 0), MenuCommand(0, 1), MenuCommand(0, 2), MenuCommand(0, 3) };
         }
 
         public void Dispose() {
@@ -47,6 +52,30 @@ namespace MidaRo.DelusReach.Tests {
 
         public void Click(Point aPoint) {
             Click(aPoint.X, aPoint.Y);
+        }
+
+        /// <summary>The centre of a screen's own surface (a button, box or bar), read from its field.</summary>
+        public Point SurfaceCenter(object aScreen, string aField) {
+            return Field<SurfaceItem>(aScreen, aField).ScreenAreaValue.Center;
+        }
+
+        public T Field<T>(object aObject, string aField) {
+            return (T)aObject.GetType().GetField(aField, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public)
+                .GetValue(aObject);
+        }
+
+        public void ClickSurface(object aScreen, string aField) {
+            Click(SurfaceCenter(aScreen, aField));
+        }
+
+        /// <summary>File > New Scenario, the shipped scenario at the given complexity row, Start Game.</summary>
+        public void StartNewGame(int aComplexityRow = 1) {
+            ClickMenu(0, 0);
+            SelectBox complexity = Field<SelectBox>(Utility.mNewScenarioScreen, "mChooseComplexityBox");
+            Click(complexity.GetItem(aComplexityRow).Rect.Center);
+            SelectBox scenarios = Field<SelectBox>(Utility.mNewScenarioScreen, "mChooseScenarioBox");
+            Click(scenarios.GetItem(0).Rect.Center);
+            ClickSurface(Utility.mNewScenarioScreen, "mStartButton");
         }
 
         /// <summary>Runs frames (update and draw) until the condition holds, at most aFrames.</summary>

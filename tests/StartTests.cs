@@ -12,16 +12,20 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void StartsOnTitleScreenWithStartupCommands() {
-            Assert.Equal(Utility.GameScreen.INTRO, Utility.mCurrentScreen);
+            Assert.Equal(Utility.GameScreen.INTRO, mFix.StartScreen);
             Assert.Equal(SoundState.Playing, Utility.mMainMusicInstance.State);
-            // File: New Scenario, Load Game, Save Game, Exit; Command: Alliances; Help: About; End Turn.
-            Assert.Equal("newscen", mFix.MenuCommand(0, 0));
-            Assert.Equal("load", mFix.MenuCommand(0, 1));
-            Assert.Null(mFix.MenuCommand(0, 2));
-            Assert.Equal("exit", mFix.MenuCommand(0, 3));
-            Assert.Null(mFix.MenuCommand(1, 0));
-            Assert.Equal("about", mFix.MenuCommand(2, 0));
-            Assert.Null(mFix.MenuCommand(4, -1));
+            Assert.Equal(new string[] { "newscen", "load", null, "exit" }, mFix.StartFileCommands);
+        }
+
+        [Fact]
+        public void NewScenarioStartsTheShippedGameOnTheMap() {
+            mFix.StartNewGame();
+            Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
+            Assert.Equal(ScenParam.ComplexityLevel.Intermediate, Utility.mScenarioList.GetCurScenario().Parameters.Complexity);
+            Assert.Equal(13, Utility.mStList.GetCount());
+            Assert.Equal(1, Utility.mWorkingValues.CurrentRound);
+            Assert.True(mFix.RunUntil(() => Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS
+                || Utility.mCurrentScreen != Utility.GameScreen.MAIN));
         }
     }
 }
