@@ -19,12 +19,14 @@ namespace MidaRo.DelusReach.Tests {
         // What the first frame showed: the screen, and the command of each File menu item (null if inactive).
         public Utility.GameScreen StartScreen { get; }
         public string[] StartFileCommands { get; }
+        public Microsoft.Xna.Framework.Audio.SoundState StartMusic { get; }
 
         public GameFixture() {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Game = new Game1();
             Game.RunOneFrame();
             StartScreen = Utility.mCurrentScreen;
+            StartMusic = Utility.mMainMusicInstance.State;
             StartFileCommands = new string[] { MenuCommand(0, 0), MenuCommand(0, 1), MenuCommand(0, 2), MenuCommand(0, 3) };
         }
 

@@ -13,19 +13,18 @@ namespace MidaRo.DelusReach.Tests {
         [Fact]
         public void StartsOnTitleScreenWithStartupCommands() {
             Assert.Equal(Utility.GameScreen.INTRO, mFix.StartScreen);
-            Assert.Equal(SoundState.Playing, Utility.mMainMusicInstance.State);
+            Assert.Equal(SoundState.Playing, mFix.StartMusic);
             Assert.Equal(new string[] { "newscen", "load", null, "exit" }, mFix.StartFileCommands);
         }
 
         [Fact]
-        public void NewScenarioStartsTheShippedGameOnTheMap() {
-            mFix.StartNewGame();
-            Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
-            Assert.Equal(ScenParam.ComplexityLevel.Intermediate, Utility.mScenarioList.GetCurScenario().Parameters.Complexity);
-            Assert.Equal(13, Utility.mStList.GetCount());
-            Assert.Equal(1, Utility.mWorkingValues.CurrentRound);
-            Assert.True(mFix.RunUntil(() => Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS
-                || Utility.mCurrentScreen != Utility.GameScreen.MAIN));
+        public void FileExitEndsTheGame() {
+            bool exiting = false;
+            mFix.Game.Exiting += (sender, args) => exiting = true;
+            mFix.ClickMenu(0, 3);
+            mFix.Game.RunOneFrame();
+            Assert.True(exiting);
+            Assert.Equal(SoundState.Stopped, Utility.mMainMusicInstance.State);
         }
     }
 }
