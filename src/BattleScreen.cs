@@ -220,9 +220,11 @@ namespace MidaRo.DelusReach {
             int aStart = (int)(aX + byVec3.X - (aShipTexture.Width/2)); 
             SetUpGroupList(aDef, mDefDisplaySquadronList, aStart, aY + 80, Fleet.Facing.L);
 
-            // Only basic commands available
+            // Only basic commands available, while the battle is shown: a background battle
+            // never leaves the map screen, which keeps its commands
             List<string> aMenuL = Globals.CreateStringList("newscen","load","exit");
-            Utility.OnlyActiveCommands(aMenuL, Utility.mAllowDebugView);
+            if (aDisplay)
+                Utility.OnlyActiveCommands(aMenuL, Utility.mAllowDebugView);
             Utility.mCurrentArea = null;
             Utility.mCurrentX = -1;
             Utility.mCurrentY = -1;

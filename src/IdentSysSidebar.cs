@@ -623,7 +623,7 @@ namespace MidaRo.DelusReach {
 				// mRelocButton must be non-null here, as must MouseClick's for the hover path in
 				// NewMouseLoc.
 				mRelocButton.ClearExisting(aCurrentX, 0);
-			} else {
+			} else if (mRelocButton != null) {
 				mRelocButton.ClearExisting(aCurrentX, 0);
 			}
 			Utility.mMainScreen.SetHelpLine1("");
@@ -659,6 +659,7 @@ namespace MidaRo.DelusReach {
 					// Colonizing acts on mStar, while the button itself was built from the star
 					// list's current item in PlaceRelocation.
 					mStar.Colonize(mStar.Owner, Utility.mClassList);
+					Utility.mMainScreen.CreateDisplayList(Utility.mFleetList);
 					PlacePieces (aRelocMode);
 					return INVALID;
 				default: //RELOC or RELOCACCEPT

@@ -427,6 +427,7 @@ namespace MidaRo.DelusReach
             // Scanner visibility is recomputed for the current player's side. 180 is passed as
             // shown.
             Utility.mStList.DetermineIfInScannerRange(lPlayer.Side, Utility.mFleetList, 180);
+            Utility.mMainScreen.TurnPhaseStatus();
           }
           else
           {

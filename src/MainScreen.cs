@@ -152,11 +152,14 @@ namespace MidaRo.DelusReach
         {
             logger.Info(CLASS_NAME + ".EnterScreen: start");
             mPriorityLine = "";
+            // A loaded game may resume in any phase, so the player is taken from the live game here too.
+            curPlayer = Utility.mAllList.GetCurPlayer();
             CreateDisplayList(Utility.mFleetList);
             Utility.mStList.GenerateSprites();
             Utility.mStList.CurIdxValue = -1;
             mDisplayFleetList.ClearFleetSelect();
             mRelocMode = false;
+            mSidebarType = SidebarType.INVALID;
             Utility.mCurrentArea = null;
             Utility.mCurrentX = -1;
             Utility.mCurrentY = -1;
@@ -358,7 +361,7 @@ namespace MidaRo.DelusReach
                     break;
                 case WorkingValues.TurnPhase.ORDERS_S:
                     Utility.mWorkingValues.TurnPhaseValue = WorkingValues.TurnPhase.ORDERS;
-                    // curPlayer is refreshed here and in DoStartTurn. The movement, takeover and
+                    // curPlayer is refreshed here, in DoStartTurn and in EnterScreen. The movement, takeover and
                     // battle phases all act for this player's side.
                     curPlayer = Utility.mAllList.GetCurPlayer();
                     TurnPhaseStatus();
@@ -935,7 +938,8 @@ namespace MidaRo.DelusReach
             // the only thing that needs clearing is the fleet icons
             // nothing else in the player space gives immediate feedback.
             if (aCurrentArea.GetDerivedType() == "PlanetItem"
-                || aCurrentArea.GetDerivedType() == "UnitItem")
+                || aCurrentArea.GetDerivedType() == "UnitItem"
+                || aCurrentArea.GetDerivedType() == "SurfaceItem")
             {
                 switch (aCurrentArea.NameValue)
                 {
@@ -1305,12 +1309,12 @@ namespace MidaRo.DelusReach
             if (starIdx == Utility.mStList.CurIdxValue)
             {
                 // Clicking the source star again clears both the standing and the pending
-                // relocation. The sidebar message is set while mRelocMode is still true.
+                // relocation. The sidebar is laid out for normal mode, which starts here.
                 StarItem forStar = Utility.mStList.GetItem(Utility.mStList.CurIdxValue);
                 forStar.RelocTo = null;
                 forStar.TempRelocTo = null;
                 mIdentSysSidebar.SetRelocSysMsg(forStar, forStar.RelocTo,
-                    true, mRelocMode);
+                    true, false);
                 mRelocMode = false;
                 return;
             }

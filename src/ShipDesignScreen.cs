@@ -359,9 +359,9 @@ namespace MidaRo.DelusReach
                 return;
             }
 
-            // The class name is taken as the first space-separated word of the summary text, so a
-            // class name with a space would not be matched whole.
-            String[] aClassTexts = mExistingClassesBox.TheList[curIdx].Desc.Split(' ');
+            // The class name is the summary text before its " (A" stats part, so a name with a
+            // space is matched whole.
+            String[] aClassTexts = mExistingClassesBox.TheList[curIdx].Desc.Split(new string[] { " (A" }, StringSplitOptions.None);
             Utility.ScrapClass(mCurPlayer.Side, aClassTexts[0]);
             // The row is removed from the box directly rather than rebuilding it from the class
             // list.

@@ -619,7 +619,7 @@ namespace MidaRo.DelusReach
       base.ClearExisting(aCurrentArea, aCurrentX, aCurrentY);
       switch (aCurrentArea.NameValue)
       {
-        case "startbutton":
+        case GOBACK_SURFACE:
           {
             mGoBackButton.ClearExisting(aCurrentX, aCurrentY);
             break;
@@ -640,7 +640,7 @@ namespace MidaRo.DelusReach
       base.NewMouseLoc(aCurrentArea, aCurrentX, aCurrentY);
       switch (aCurrentArea.NameValue)
       {
-        case "startbutton":
+        case GOBACK_SURFACE:
           {
             mGoBackButton.NewMouseLoc(aCurrentX);
             break;

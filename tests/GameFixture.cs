@@ -24,6 +24,8 @@ namespace MidaRo.DelusReach.Tests {
         public GameFixture() {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Game = new Game1();
+            // One update a frame, so no one-update phase is passed over when a busy machine falls behind.
+            Game.IsFixedTimeStep = false;
             Game.RunOneFrame();
             StartScreen = Utility.mCurrentScreen;
             StartMusic = Utility.mMainMusicInstance.State;
