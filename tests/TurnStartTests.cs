@@ -246,7 +246,8 @@ namespace MidaRo.DelusReach.Tests {
             // The last round itself is still played.
             Utility.mWorkingValues.CurrentRound = 60;
             EndTurn();
-            Assert.True(mFix.RunUntil(() => Utility.mAllList.GetCurPlayer() == P(RED) && Phase != WorkingValues.TurnPhase.START));
+            Assert.True(mFix.RunUntil(() => Utility.mAllList.GetCurPlayer() == P(RED) && Phase != WorkingValues.TurnPhase.START
+                || Utility.mCurrentScreen != Utility.GameScreen.MAIN));
             Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
 
             Utility.mWorkingValues.CurrentRound = 61;
@@ -274,7 +275,7 @@ namespace MidaRo.DelusReach.Tests {
             EndTurn();
             // Blue's relief squadron (round 3) still counts, so Red plays on; Green and Blue are skipped.
             Assert.True(mFix.RunUntil(() => Utility.mWorkingValues.CurrentRound == 2 && Utility.mAllList.GetCurPlayer() == P(RED)
-                && Phase != WorkingValues.TurnPhase.START));
+                && Phase != WorkingValues.TurnPhase.START || Utility.mCurrentScreen != Utility.GameScreen.MAIN));
             Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
             Assert.Empty(P(BLUE).MessageL);
 

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace MidaRo.ScLib {
     /// <summary>
-    /// A single-image sprite whose top-left corner sits at a screen location.
+    /// A single-image sprite centred on a screen location, as a star's name is centred under it.
     /// </summary>
     /// <remarks>The name passed to the constructor is not kept, since nothing reads it.</remarks>
     public class GmSprite {
@@ -22,14 +22,14 @@ namespace MidaRo.ScLib {
         }
 
         /// <summary>
-        /// Screen rectangle covered by the texture, at the sprite's location.
+        /// Screen rectangle covered by the texture, centred on the sprite's location.
         /// </summary>
         public Rectangle ScreenArea {
-            get { return new Rectangle((int)mLoc.X, (int)mLoc.Y, mTx.Width, mTx.Height); }
+            get { return new Rectangle((int)mLoc.X - mTx.Width / 2, (int)mLoc.Y - mTx.Height / 2, mTx.Width, mTx.Height); }
         }
 
         /// <summary>
-        /// Centre of ScreenArea.
+        /// Centre of ScreenArea, the sprite's location.
         /// </summary>
         public Point CenterPoint {
             get { return ScreenArea.Center; }
