@@ -19,13 +19,6 @@ namespace MidaRo.DelusReach.Tests {
             mFix = aFix;
         }
 
-        /// <summary>A new game at the complexity row, run until the human (Blue) gives orders.</summary>
-        private Player StartOrders(int aComplexityRow) {
-            mFix.StartNewGame(aComplexityRow);
-            Assert.True(mFix.RunUntil(() => Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS));
-            return Utility.mAllList.GetCurPlayer();
-        }
-
         private TechDrawItem Column(TechDefItem.TechType aType) {
             TechDrawList draws = mFix.Field<TechDrawList>(Utility.mTechnologyScreen, "mTechDraws");
             return draws.GetType(aType);
@@ -56,7 +49,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void TechnologyShowsEachTechsNextLevelAndAClickMakesItTheResearchArea() {
-            Player blue = StartOrders(1);
+            Player blue = mFix.StartAtOrders(1);
             TechnologyList techs = blue.TechnologiesValue;
             TechnologyItem def = techs.GetTechType(TechDefItem.TechType.DEF);
             // Progress leaves one point more than a turn's research: the turns are rounded up to 2.
@@ -87,7 +80,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void AdvancedAddsTerraformAndAFullyResearchedTechCannotBeTheResearchArea() {
-            Player blue = StartOrders(2);
+            Player blue = mFix.StartAtOrders(2);
             TechnologyList techs = blue.TechnologiesValue;
             TechDefList defs = Utility.mScenarioList.GetCurScenario().TechDefsValue;
             TechnologyItem terra = techs.GetTechType(TechDefItem.TechType.TERRAFORM);
@@ -112,7 +105,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void ShipDesignAddsTheProposedClassUnderTheTypedNameAndDeletesTheCheckedOne() {
-            Player blue = StartOrders(1);
+            Player blue = mFix.StartAtOrders(1);
             TechnologyList techs = blue.TechnologiesValue;
             mFix.ClickMenu(1, 2);
             Assert.Equal(Utility.GameScreen.SHIPDESIGN, Utility.mCurrentScreen);
@@ -153,7 +146,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void ShipDesignRefusesASameNameASeventhClassAndDeletingTheLastClass() {
-            Player blue = StartOrders(1);
+            Player blue = mFix.StartAtOrders(1);
             TechnologyList techs = blue.TechnologiesValue;
             string existing = Utility.mClassList.TheList.First(c => c.Side == blue.Side).ShipClass;
             techs.GetTechType(TechDefItem.TechType.MOVE).CurLevelValue++;
@@ -189,7 +182,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void MessagesAndProdReportListThePlayersLinesAndOkReturnsInTheirPhase() {
-            Player blue = StartOrders(1);
+            Player blue = mFix.StartAtOrders(1);
             blue.MessageL.Clear();
             blue.MessageL.Add("first line");
             blue.MessageL.Add("second line");
@@ -221,7 +214,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void AlliancesAreShownMostSystemsFirstAndGoBackHighlightsAndReturns() {
-            StartOrders(1);
+            mFix.StartAtOrders(1);
             int n = Utility.mAllList.GetCount();
             for (int i = 0; i < n; i++)
                 Utility.mAllList.GetItem(i).SysOwned = i + 1;

@@ -82,6 +82,15 @@ namespace MidaRo.DelusReach.Tests {
             ClickSurface(Utility.mNewScenarioScreen, "mStartButton");
         }
 
+        /// <summary>A new game, run until the human (Blue) gives orders on the map in round 1.</summary>
+        public Player StartAtOrders(int aComplexityRow = 1) {
+            StartNewGame(aComplexityRow);
+            Assert.True(RunUntil(() => Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS));
+            Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
+            Assert.Equal(Player.SideColor.BLUE, Utility.mAllList.GetCurPlayer().Side);
+            return Utility.mAllList.GetCurPlayer();
+        }
+
         /// <summary>Runs frames (update and draw) until the condition holds, at most aFrames.</summary>
         public bool RunUntil(Func<bool> aDone, int aFrames = 2000) {
             for (int i = 0; i < aFrames; i++) {

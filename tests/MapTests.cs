@@ -16,13 +16,6 @@ namespace MidaRo.DelusReach.Tests {
             mFix = aFix;
         }
 
-        /// <summary>The shipped scenario at aComplexity, run to the human's orders of round 1.</summary>
-        private void Start(int aComplexity) {
-            mFix.StartNewGame(aComplexity);
-            Assert.True(mFix.RunUntil(() => Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS));
-            Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
-        }
-
         /// <summary>End Turn, then frames until the human's orders of the next round, each message screen closed by OK.</summary>
         private void PlayTurn() {
             int round = Utility.mWorkingValues.CurrentRound;
@@ -74,10 +67,6 @@ namespace MidaRo.DelusReach.Tests {
             return Main<MainScreen.SidebarType>("mSidebarType");
         }
 
-        private Point Center(object aObject, string aField) {
-            return mFix.Field<SurfaceItem>(aObject, aField).ScreenAreaValue.Center;
-        }
-
         /// <summary>The point of a spending bar at aPercent of its inside.</summary>
         private Point BarAt(string aBar, int aPercent) {
             Rectangle area = mFix.Field<Rectangle>(mFix.Field<MyPercentBar>(SysSide(), aBar), "mInner");
@@ -91,10 +80,10 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void MapShowsTurnStatusAndHoverHelp() {
-            Start(1);
+            mFix.StartAtOrders(1);
             mFix.Click(ScreenOf(FleetAt(Star("Avalon"), Player.SideColor.BLUE)));
             // A new game opens with the default sidebar, not the last game's.
-            Start(1);
+            mFix.StartAtOrders(1);
             Assert.Equal("Turn 1 --- Blue ORDERS", Main<string>("mDisplayStatus"));
             Assert.Equal(MainScreen.SidebarType.INVALID, Sidebar());
 
@@ -118,7 +107,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void EmptyMapClickRecentresWithinTheMap() {
-            Start(1);
+            mFix.StartAtOrders(1);
             Texture2D map = Utility.mTextureList.GetTexture2D("backbottom");
             Point corner = new Point(Utility.mViewArea.Right - 5, Utility.mViewArea.Bottom - 5);
             Assert.Equal(Vector2.Zero, Utility.mWorkingValues.MapPos);
@@ -150,7 +139,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void StarClickShowsSystemReport() {
-            Start(1);
+            mFix.StartAtOrders(1);
             StarItem avalon = Star("Avalon");
             mFix.Click(ScreenOf(avalon));
             Assert.Equal(MainScreen.SidebarType.IDENT_SYS, Sidebar());
@@ -177,7 +166,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void SpendingBarClickKeepsTheSharesAt100() {
-            Start(2);
+            mFix.StartAtOrders(2);
             StarItem avalon = Star("Avalon");
             avalon.SetSpending(20, 60, 20);
             mFix.Click(ScreenOf(avalon));
@@ -204,7 +193,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void RelocationSendsTheShipsBuiltThereEachTurn() {
-            Start(1);
+            mFix.StartAtOrders(1);
             StarItem avalon = Star("Avalon");
             StarItem dunmore = Star("Dunmore");
             StarItem miran = Star("Miran");
@@ -247,7 +236,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void ColonizeLandsTenShipsAndPopulatesTheStarNextTurn() {
-            Start(2);
+            mFix.StartAtOrders(2);
             StarItem dunmore = Star("Dunmore");
             dunmore.ChangeOwner(Player.SideColor.BLUE, 0);
             Fleet fleet = FleetAt(Star("Avalon"), Player.SideColor.BLUE);
@@ -282,7 +271,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void ForeignFleetClickShowsFleetReport() {
-            Start(1);
+            mFix.StartAtOrders(1);
             Fleet red = FleetAt(Star("Korvash"), Player.SideColor.RED);
             // Out of scanner range: nothing to report.
             mFix.Click(ScreenOf(red));
@@ -306,7 +295,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void FleetOrderSendsTheChosenShips() {
-            Start(1);
+            mFix.StartAtOrders(1);
             StarItem avalon = Star("Avalon");
             StarItem dunmore = Star("Dunmore");
             Fleet home = FleetAt(avalon, Player.SideColor.BLUE);
@@ -326,10 +315,10 @@ namespace MidaRo.DelusReach.Tests {
 
             // Two clicks on "Less" hold back two tenths of the first squadron, "No" all of the second.
             MainDisplaySquadronList rows = mFix.Field<MainDisplaySquadronList>(MoveSide(), "mDisplaySquadronList");
-            mFix.Click(Center(rows.GetItem(0), "mBackArrow"));
-            mFix.Click(Center(rows.GetItem(0), "mBackArrow"));
-            mFix.Click(Center(rows.GetItem(1), "mABackArrow"));
-            mFix.Click(Center(rows.GetItem(1), "mForwArrow"));
+            mFix.Click(mFix.SurfaceCenter(rows.GetItem(0), "mBackArrow"));
+            mFix.Click(mFix.SurfaceCenter(rows.GetItem(0), "mBackArrow"));
+            mFix.Click(mFix.SurfaceCenter(rows.GetItem(1), "mABackArrow"));
+            mFix.Click(mFix.SurfaceCenter(rows.GetItem(1), "mForwArrow"));
             int step = lancers / 10;
             Assert.Equal(lancers - 2 * step, home.GetItem(0).CurShips);
             Assert.Equal(1, home.GetItem(1).CurShips);
@@ -355,7 +344,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void FleetIsRefusedAnAllysSystem() {
-            Start(1);
+            mFix.StartAtOrders(1);
             Utility.mAllList.GetAllianceFromSide(Player.SideColor.BLUE).AddPlayer(Player.SideColor.YELLOW, "Yellow", "c",
                 Player.AiType.NORMAL, new TechnologyList());
             StarItem dunmore = Star("Dunmore");
@@ -372,9 +361,9 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void OrgCommandsSetEveryOwnStarsSpending() {
-            Start(1);
+            mFix.StartAtOrders(1);
             Assert.Null(mFix.MenuCommand(1, 5));
-            Start(2);
+            mFix.StartAtOrders(2);
             StarItem avalon = Star("Avalon");
             StarItem dunmore = Star("Dunmore");
             StarItem korvash = Star("Korvash");
@@ -404,10 +393,10 @@ namespace MidaRo.DelusReach.Tests {
         [Fact]
         public void DebugViewShowsAllStarsAndFleetsWithShipCounts() {
             try {
-                Start(2);
+                mFix.StartAtOrders(2);
                 Assert.Null(mFix.MenuCommand(1, 9));
                 Utility.mAllowDebugView = true;
-                Start(2);
+                mFix.StartAtOrders(2);
                 mFix.ClickMenu(1, 9);
                 Assert.True(Utility.mDebugView);
 
@@ -441,7 +430,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void SidebarButtonsLoseTheirHighlightWhenThePointerLeaves() {
-            Start(1);
+            mFix.StartAtOrders(1);
             mFix.Click(ScreenOf(Star("Avalon")));
             MyButton reloc = mFix.Field<MyButton>(SysSide(), "mRelocButton");
             mFix.MoveTo(reloc.ScreenAreaValue.Center.X, reloc.ScreenAreaValue.Center.Y);

@@ -25,13 +25,6 @@ namespace MidaRo.DelusReach.Tests {
             get { return Utility.mWorkingValues.TurnPhaseValue; }
         }
 
-        /// <summary>New game of the shipped scenario, run until Blue (the human) gives orders on the map.</summary>
-        private void StartAtBlueOrders(int aComplexityRow = 1) {
-            mFix.StartNewGame(aComplexityRow);
-            Assert.True(mFix.RunUntil(() => Phase == WorkingValues.TurnPhase.ORDERS));
-            Assert.Equal(BLUE, Utility.mAllList.GetCurPlayer().Side);
-        }
-
         private void EndTurn() {
             mFix.ClickMenu(4, -1);
         }
@@ -61,7 +54,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void EndTurnGlidesTheOrderedFleetToItsStarWhereItMergesAndTakesItOver() {
-            StartAtBlueOrders();
+            mFix.StartAtOrders();
             StarItem miran = Star("Miran");
             Fleet home = Utility.mFleetList.FindFleetAtLoc(Star("Avalon").X, Star("Avalon").Y, BLUE, false);
             int homeShips = home.GetNumShips();
@@ -101,7 +94,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void TakeoverCostsATenthOfMaxPopKeepsTenTellsTheLoserAndSkipsStarsWithEnemyFleets() {
-            StartAtBlueOrders();
+            mFix.StartAtOrders();
             StarItem rich = Star("Calyx");
             StarItem poor = Star("Vantor");
             StarItem guarded = Star("Korvash");
@@ -130,7 +123,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void ComputerSidesFightInTheBackgroundTheWinnerConquersAndTheHumanCanStillEndTurn() {
-            StartAtBlueOrders(0);
+            mFix.StartAtOrders(0);
             // Without messages Blue's next turn goes straight to orders, not through the message screen.
             EventList events = Utility.mScenarioList.GetCurScenario().EventListValue;
             for (int i = 0; i < events.GetCount(); i++)
@@ -163,7 +156,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void BattleScreenOkFightsRoundsUntilOneSideIsGoneThenTheMapConquersTheStar() {
-            StartAtBlueOrders();
+            mFix.StartAtOrders();
             StarItem korvash = Star("Korvash");
             Fleet defenders = Utility.mFleetList.FindFleetAtLoc(korvash.X, korvash.Y, RED, false);
             NewFleet(BLUE, korvash, 300, "Lancer");
@@ -217,7 +210,7 @@ namespace MidaRo.DelusReach.Tests {
 
         [Fact]
         public void EachSideTakesItsTurnInOrderAndTheRoundGrowsWhenTheOrderWraps() {
-            StartAtBlueOrders();
+            mFix.StartAtOrders();
             List<string> starts = new List<string>();
             EndTurn();
             Assert.True(mFix.RunUntil(() => {
