@@ -99,10 +99,7 @@ namespace MidaRo.ScXnaLib {
                 lArea.Width - 2 * BORDER, lArea.Height - 2 * BORDER);
             Texture2D lBorder = mIsHighlighted ? mTx2 : mTx1;
             if (lBorder != null) {
-                aSpriteBatch.Draw(lBorder, new Rectangle(lArea.X, lArea.Y, lArea.Width, BORDER), Color.White);
-                aSpriteBatch.Draw(lBorder, new Rectangle(lArea.X, lInner.Bottom, lArea.Width, BORDER), Color.White);
-                aSpriteBatch.Draw(lBorder, new Rectangle(lArea.X, lInner.Y, BORDER, lInner.Height), Color.White);
-                aSpriteBatch.Draw(lBorder, new Rectangle(lInner.Right, lInner.Y, BORDER, lInner.Height), Color.White);
+                DrawFrame(aSpriteBatch, lBorder, lArea, BORDER);
             }
             if (mTx3 != null) {
                 aSpriteBatch.Draw(mTx3, lInner, Color.White);

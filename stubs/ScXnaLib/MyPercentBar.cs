@@ -55,10 +55,7 @@ namespace MidaRo.ScXnaLib {
             // The pieces do not overlap, so their draw order does not matter.
             int lFilled = mInner.Width * Math.Clamp(mPercent, 0, 100) / 100;
             if (mTx3 != null) {
-                aSpriteBatch.Draw(mTx3, new Rectangle(mArea.X, mArea.Y, mArea.Width, mBorder), Color.White);
-                aSpriteBatch.Draw(mTx3, new Rectangle(mArea.X, mInner.Bottom, mArea.Width, mBorder), Color.White);
-                aSpriteBatch.Draw(mTx3, new Rectangle(mArea.X, mInner.Y, mBorder, mInner.Height), Color.White);
-                aSpriteBatch.Draw(mTx3, new Rectangle(mInner.Right, mInner.Y, mBorder, mInner.Height), Color.White);
+                SurfaceItem.DrawFrame(aSpriteBatch, mTx3, mArea, mBorder);
             }
             for (int i = 0; i < mSteps; i++) {
                 int lLeft = mInner.X + mInner.Width * i / mSteps;

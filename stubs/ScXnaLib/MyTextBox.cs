@@ -119,10 +119,7 @@ namespace MidaRo.ScXnaLib {
         public void Draw(GameTime gameTime, SpriteBatch aSpriteBatch) {
             Rectangle lInner = new Rectangle(mArea.X + BORDER, mArea.Y + BORDER, mArea.Width - 2 * BORDER, mArea.Height - 2 * BORDER);
             if (mTx1 != null) {
-                aSpriteBatch.Draw(mTx1, new Rectangle(mArea.X, mArea.Y, mArea.Width, BORDER), Color.White);
-                aSpriteBatch.Draw(mTx1, new Rectangle(mArea.X, lInner.Bottom, mArea.Width, BORDER), Color.White);
-                aSpriteBatch.Draw(mTx1, new Rectangle(mArea.X, lInner.Y, BORDER, lInner.Height), Color.White);
-                aSpriteBatch.Draw(mTx1, new Rectangle(lInner.Right, lInner.Y, BORDER, lInner.Height), Color.White);
+                SurfaceItem.DrawFrame(aSpriteBatch, mTx1, mArea, BORDER);
             }
             if (mTx2 != null) {
                 aSpriteBatch.Draw(mTx2, lInner, Color.White);

@@ -54,5 +54,15 @@ namespace MidaRo.ScXnaLib {
         /// Draws the surface; a plain SurfaceItem (a hit area only) draws nothing.
         public virtual void Draw(GameTime gameTime, SpriteBatch aSpriteBatch) {
         }
+
+        /// Draws a frame aBorder pixels wide inside aArea as four strips that do not overlap the
+        /// inside, so no draw order between frame and fill matters.
+        internal static void DrawFrame(SpriteBatch aSpriteBatch, Texture2D aTx, Rectangle aArea, int aBorder) {
+            Rectangle lInner = new Rectangle(aArea.X + aBorder, aArea.Y + aBorder, aArea.Width - 2 * aBorder, aArea.Height - 2 * aBorder);
+            aSpriteBatch.Draw(aTx, new Rectangle(aArea.X, aArea.Y, aArea.Width, aBorder), Color.White);
+            aSpriteBatch.Draw(aTx, new Rectangle(aArea.X, lInner.Bottom, aArea.Width, aBorder), Color.White);
+            aSpriteBatch.Draw(aTx, new Rectangle(aArea.X, lInner.Y, aBorder, lInner.Height), Color.White);
+            aSpriteBatch.Draw(aTx, new Rectangle(lInner.Right, lInner.Y, aBorder, lInner.Height), Color.White);
+        }
     }
 }

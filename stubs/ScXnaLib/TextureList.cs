@@ -52,8 +52,8 @@ namespace MidaRo.ScXnaLib {
             return mList.Count;
         }
 
-        /// The texture named aName; when there is none, the "error" texture (null if that is missing too).
         /// <summary>
+        /// The texture named aName; when there is none, the "error" texture (null if that is missing too).
         /// Names match without regard to case, as the content files did on the Windows file system.
         /// </summary>
         public Texture2D GetTexture2D(string aName) {
