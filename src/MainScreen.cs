@@ -1295,6 +1295,7 @@ namespace MidaRo.DelusReach
                 if (starIdx == Utility.mStList.CurIdxValue)
                 {
                     Utility.mStList.CurIdxValue = -1;
+                    mSidebarType = SidebarType.INVALID;
                     return;
                 }
                 Utility.mStList.CurIdxValue = starIdx;

@@ -159,9 +159,19 @@ namespace MidaRo.DelusReach.Tests {
             Assert.Equal("Unknown", mFix.Field<string>(SysSide(), "mSysType"));
             Assert.Equal("", mFix.Field<string>(SysSide(), "mInfoLine1"));
             Assert.Null(mFix.Field<MyButton>(SysSide(), "mRelocButton"));
-            // Clicking the selected star again deselects it.
-            mFix.Click(ScreenOf(Star("Korvash")));
+        }
+
+        [Fact]
+        public void DeselectingAStarHidesItsSystemReport() {
+            mFix.StartAtOrders(1);
+            mFix.Click(ScreenOf(Star("Avalon")));
+            Point reloc = mFix.SurfaceCenter(SysSide(), "mRelocButton");
+            // Clicking the selected star again deselects it, and its report goes with it.
+            mFix.Click(ScreenOf(Star("Avalon")));
             Assert.Equal(-1, Utility.mStList.CurIdxValue);
+            Assert.Equal(MainScreen.SidebarType.INVALID, Sidebar());
+            mFix.Click(reloc);
+            Assert.False(Main<bool>("mRelocMode"));
         }
 
         [Fact]
