@@ -220,7 +220,7 @@ namespace MidaRo.DelusReach {
             string tStr = (this.mFont != null) ? "set" : "null";
             return String.Format("Squadron=[{0}], mShipImageLoc={1}, Font={2}', DisplayClassLoc={3}, " +
                 "NumShipsLoc={4}, Facing={5}", 
-                this.mSquadron.ToString(), this.mShipImageLoc, tStr, this.mDisplayClassLoc,
+                (this.mSquadron != null) ? this.mSquadron.ToString() : "null", this.mShipImageLoc, tStr, this.mDisplayClassLoc,
                 this.mNumShipsLoc, this.mFacing);
         } // ToString
 
@@ -236,11 +236,11 @@ namespace MidaRo.DelusReach {
         public void Logit(string indent, string hdr, LogLevel lvl) {
             string tFontimp = (this.mFont != null) ? "set" : "null";
             this.mSquadron.Logit(lvl, indent, "BSqd:", IdLibrary.LogDocDepth.MODERATE);
-            logger.Info("{0}  ShipImageLoc={1}, Font={2}'", 
+            logger.Log(lvl, "{0}  ShipImageLoc={1}, Font={2}'", 
                 indent, this.mShipImageLoc, tFontimp);
-            logger.Info("{0}  DisplayClassLoc={1}, NumShipsLoc={2}",
+            logger.Log(lvl, "{0}  DisplayClassLoc={1}, NumShipsLoc={2}",
                 indent, this.mDisplayClassLoc, this.mNumShipsLoc);
-            logger.Info("{0}  DisplaySquadronID={1}, Facing={2}", 
+            logger.Log(lvl, "{0}  DisplaySquadronID={1}, Facing={2}", 
                 indent, this.mDisplaySquadronID, 
                 this.mFacing);
         } // Logit
@@ -256,7 +256,7 @@ namespace MidaRo.DelusReach {
          */
         public void LogitL(string indent, string hdr, LogLevel lvl) {
             string tStr = (this.mSquadron != null) ? "(" + this.mSquadron.CurShips + " ships)" : "null";
-            logger.Info("{0}{1}Squadron={2}, ShipImageLoc={3}, DisplaySquadronID={4}",
+            logger.Log(lvl, "{0}{1}Squadron={2}, ShipImageLoc={3}, DisplaySquadronID={4}",
                 indent, hdr, tStr, this.mShipImageLoc, this.mDisplaySquadronID);
         } // LogitL
 
@@ -340,9 +340,9 @@ namespace MidaRo.DelusReach {
          * Updates the ship's image location to aNewLoc
          */
         public void UpdateLocation(Vector2 aNewLoc) {
-            // SetDerived recomputes the image location from the stored centre, so the position
-            // passed in here is overwritten.
-            this.mShipImageLoc = aNewLoc;
+            // SetDerived recomputes the image location from the stored centre, so the centre is
+            // moved by the same step as the image.
+            this.mShipImageLocCenter += aNewLoc - this.mShipImageLoc;
             this.SetDerived();
         } // UpdateLocation
 

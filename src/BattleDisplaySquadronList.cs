@@ -131,10 +131,15 @@ namespace MidaRo.DelusReach
             {
                 return false;
             }
-            // The selection is cleared only when the removed squadron is the selected one.
+            // The selection is cleared when the removed squadron is the selected one, and moves
+            // down with it when an earlier squadron goes.
             if (idx == mCurIdx)
             {
                 mCurIdx = -1;
+            }
+            else if (idx < mCurIdx)
+            {
+                mCurIdx--;
             }
             BattleDisplaySquadron d = GetItem(idx);
             mTheList.Remove(d);
@@ -163,12 +168,12 @@ namespace MidaRo.DelusReach
         /// </summary>
         public void Logit(String indent, String hdr, LogLevel lvl)
         {
-            logger.Info(indent + hdr + " BattleDisplaySquadronList: item count=" + mTheList.Count() + ":", lvl);
+            logger.Log(lvl, indent + hdr + " BattleDisplaySquadronList: item count=" + mTheList.Count() + ":");
             for (int i = 0; i < mTheList.Count(); i++)
             {
                 mTheList[i].Logit(indent + "  ", "[" + i + "]:", lvl);
             }
-            logger.Info(indent + "End of BattleDisplaySquadronList\r\n", lvl);
+            logger.Log(lvl, indent + "End of BattleDisplaySquadronList\r\n");
         }
 
         /// <summary>
@@ -176,12 +181,12 @@ namespace MidaRo.DelusReach
         /// </summary>
         public void LogitL(String indent, String hdr, LogLevel lvl)
         {
-            logger.Info(indent + hdr + " BattleDisplaySquadronList: item count=" + mTheList.Count() + ":", lvl);
+            logger.Log(lvl, indent + hdr + " BattleDisplaySquadronList: item count=" + mTheList.Count() + ":");
             for (int i = 0; i < mTheList.Count(); i++)
             {
                 mTheList[i].LogitL(indent + "  ", "[" + i + "]:", lvl);
             }
-            logger.Info(indent + "End of BattleDisplaySquadronList\r\n", lvl);
+            logger.Log(lvl, indent + "End of BattleDisplaySquadronList\r\n");
         }
 
         /// <summary>
@@ -302,6 +307,15 @@ namespace MidaRo.DelusReach
             }
             foreach (BattleDisplaySquadron sq in remList)
             {
+                int idx = mTheList.IndexOf(sq);
+                if (idx == mCurIdx)
+                {
+                    mCurIdx = -1;
+                }
+                else if (idx < mCurIdx)
+                {
+                    mCurIdx--;
+                }
                 mTheList.Remove(sq);
             }
         }

@@ -165,8 +165,8 @@ namespace MidaRo.DelusReach {
             if (mStar.Owner == mAtk.Side) {
                 mPlanetLoc = new Vector2(0, 500 - 0);
             } else {
-                mPlanetLoc = new Vector2(ScreenDimensions.mClientWidth - mPlanetImage.Width,
-                    ScreenDimensions.mClientHeight - mPlanetImage.Height);
+                mPlanetLoc = new Vector2(ScreenDimensions.mClientWidth - mPlanetImage.Width * 2,
+                    ScreenDimensions.mClientHeight - mPlanetImage.Height * 2);
                 if (mStar.PlanetTypeValue == StarItem.PlanetType.MEGACITY) {
                     mPlanetLoc.X -= 40;
                     mPlanetLoc.Y -= 40;

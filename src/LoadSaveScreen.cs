@@ -273,7 +273,7 @@ namespace MidaRo.DelusReach
         if (lSelItem == null)
         {
           // With an empty list, the label is hidden off-screen.
-          mTitleLoc1 = new Vector2(-500, -500);
+          mTitleLoc1 = new Vector2(lTitleX, -500);
         }
         else
         {

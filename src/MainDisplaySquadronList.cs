@@ -88,7 +88,7 @@ namespace MidaRo.DelusReach
         public bool RemoveId(int aId)
         {
             // A selected entry that is removed clears the selection, so it never points at the
-            // entry that slides into its place.
+            // entry that slides into its place; an earlier removal moves the selection down with it.
             int tempInt = FindSquadronID(aId);
             if (tempInt < 0 || mTheList == null)
             {
@@ -97,6 +97,10 @@ namespace MidaRo.DelusReach
             if (tempInt == mCurIdx)
             {
                 mCurIdx = INVALID;
+            }
+            else if (tempInt < mCurIdx)
+            {
+                mCurIdx--;
             }
             MainDisplaySquadron item = GetItem(tempInt);
             mTheList.Remove(item);

@@ -761,9 +761,13 @@ namespace MidaRo.DelusReach
                 Player playerWin = Utility.mAllList.GetPlayerFromSide(gameFleet.Side);
                 playerWin.MessageL.Add(message);
                 // The losing player is looked up from star.Owner before ChangeOwner runs. After
-                // ChangeOwner the message would go to the winner twice.
-                Player playerLose = Utility.mAllList.GetPlayerFromSide(star.Owner);
-                playerLose.MessageL.Add(message);
+                // ChangeOwner the message would go to the winner twice. An unowned star has no
+                // player to tell.
+                if (star.Owner != Player.SideColor.INVALID)
+                {
+                    Player playerLose = Utility.mAllList.GetPlayerFromSide(star.Owner);
+                    playerLose.MessageL.Add(message);
+                }
                 star.ChangeOwner(gameFleet.Side, casualties);
                 logger.Info(CLASS_NAME + ".CheckBattle: " + message);
             }
@@ -1417,8 +1421,7 @@ namespace MidaRo.DelusReach
             SetAdjustedView(map, out adjView, out mapArea);
 
             // draw viewport background:
-            aSpriteBatch.Draw(map, Utility.mViewArea, new Rectangle(Utility.mViewArea.X,
-                Utility.mViewArea.Y, Utility.mViewArea.Width, Utility.mViewArea.Height), Color.White);
+            aSpriteBatch.Draw(map, adjView, mapArea, Color.White);
 
             // draw title
             base.DrawUnder(gameTime, aSpriteBatch, aClientArea);

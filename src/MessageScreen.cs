@@ -26,7 +26,7 @@ namespace MidaRo.DelusReach {
             this.mUpArrow = new MidaRo.ScXnaLib.MyImageButton(Vector2.Zero, Utility.mTextureList.GetTexture2D("uparrow"), "uparrowstrip.xml");
             this.mDownArrow = new MidaRo.ScXnaLib.MyImageButton(Vector2.Zero, Utility.mTextureList.GetTexture2D("downarrow"), "downarrowstrip.xml");
             this.mReturnPhase = WorkingValues.TurnPhase.START;
-            this.SetTitle(TITLE, 5, Color.Blue);
+            this.mTitle = this.SetTitle(TITLE, 5, Color.Blue);
             this.LoadUnder(this.mTitle, Utility.mTextureList.GetTexture2D("mcloud"));
             int xLen = MidaRo.ScXnaLib.ScreenDimensions.mClientWidth - 50;
             int xLoc = (MidaRo.ScXnaLib.ScreenDimensions.mClientWidth - xLen) / 2;

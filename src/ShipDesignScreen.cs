@@ -107,7 +107,7 @@ namespace MidaRo.DelusReach
 
             SetButton("Go Back");
 
-            SetTitle(ATITLE);
+            mTitle = SetTitle(ATITLE);
 
             //NAME OF CLASS
             Texture2D tfattop = Utility.mTextureList.GetTexture2D("black");

@@ -103,7 +103,7 @@ namespace MidaRo.DelusReach
         mComplexityTitleLoc = new Vector2(80, mComplexityTitleArea.Y - size.Y - 10);
 
         // prepare location to place list of scenarios, simply the empty rectangle to start (without any check boxes)
-        mTitleArea = new Rectangle(50, 440, ScreenDimensions.mClientWidth / 3, ScreenDimensions.mClientHeight - 300);
+        mTitleArea = new Rectangle(50, 440, ScreenDimensions.mClientWidth / 3, ScreenDimensions.mClientHeight - 580);
         // prepare area to put title, right above the title
         size = Utility.mFontList.GetFont("Arial18Bold").MeasureString(TITLE);
         mTitleLoc = new Vector2(80, mTitleArea.Y - size.Y - 10);

@@ -99,6 +99,8 @@ namespace MidaRo.DelusReach
             mText = aText;
             // Must come after mFont is set, since the box height is measured with that font.
             CalcBorderBox(aClientWidth);
+            // Centres the given text on the bar just measured.
+            SetText(mText, mTextColor);
         }
 
         /// <summary>

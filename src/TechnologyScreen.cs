@@ -117,7 +117,7 @@ namespace MidaRo.DelusReach
             // The button and title are rebuilt on every entry so they pick up the current client
             // size.
             SetButton("Go Back");
-            SetTitle(ATITLE);
+            mTitle = SetTitle(ATITLE);
             PlacePieces();
             // The surface list is rebuilt on each entry so the new go back button replaces the old
             // one.

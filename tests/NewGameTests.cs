@@ -24,6 +24,7 @@ namespace MidaRo.DelusReach.Tests {
                 Enumerable.Range(0, 3).Select(i => Box("mChooseComplexityBox").GetItem(i).Desc));
             Assert.Equal(1, Box("mChooseComplexityBox").CurIdx);
             Assert.Equal("Embers of the Rim", Box("mChooseScenarioBox").GetItem(0).Desc);
+            Assert.True(Box("mChooseScenarioBox").ScreenAreaValue.Bottom <= ScreenDimensions.mClientHeight);
 
             mFix.Click(Box("mChooseScenarioBox").GetItem(0).Rect.Center);
             Assert.Equal("Embers of the Rim", Box("mScenDescBox").GetItem(0).Desc);

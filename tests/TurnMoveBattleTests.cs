@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace MidaRo.DelusReach.Tests {
@@ -132,6 +133,10 @@ namespace MidaRo.DelusReach.Tests {
             Fleet defenders = Utility.mFleetList.FindFleetAtLoc(thessaly.X, thessaly.Y, GREEN, false);
             NewFleet(RED, thessaly, 300, "Raider");
             int pop = thessaly.Pop;
+            // At an unowned star the winner conquers with no loser to tell.
+            StarItem pellucid = Star("Pellucid");
+            NewFleet(RED, pellucid, 300, "Raider");
+            NewFleet(GREEN, pellucid, 2, "Warden");
 
             EndTurn();
             bool battleScreen = false;
@@ -148,6 +153,8 @@ namespace MidaRo.DelusReach.Tests {
             Assert.Equal(pop - lost, thessaly.Pop);
             Assert.Contains(PlayerOf(RED).MessageL, m => m.StartsWith("Red victorious at Thessaly ("));
             Assert.Contains("Red conquered Thessaly (" + lost + " Pop lost)", PlayerOf(RED).MessageL);
+            Assert.Equal(RED, pellucid.Owner);
+            Assert.Contains(PlayerOf(RED).MessageL, m => m.StartsWith("Red conquered Pellucid ("));
 
             Assert.Equal("endturn", mFix.MenuCommand(4, -1));
             EndTurn();
@@ -206,6 +213,37 @@ namespace MidaRo.DelusReach.Tests {
             Assert.Equal(BLUE, korvash.Owner);
             Assert.Equal(pop - lost, korvash.Pop);
             Assert.Contains("Blue conquered Korvash (" + lost + " Pop lost)", PlayerOf(RED).MessageL);
+        }
+
+        [Fact]
+        public void DisplayListsKeepTheSelectedSquadronWhenAnEarlierOneGoesAndAMovedSquadronIsDrawnThere() {
+            mFix.StartAtOrders();
+            List<Squadron> squadrons = new List<Squadron>();
+            for (int i = 0; i < 3; i++)
+                squadrons.Add(new Squadron(5, "Lancer", BLUE, Utility.GetNextId(), -1, 100, 29));
+            Fleet fleet = new Fleet(Vector2.Zero, Vector2.Zero, Utility.GetNextId(), BLUE, "Test fleet", squadrons,
+                false, Fleet.Facing.R, true);
+            SpriteFont font = Utility.mFontList.GetFont("Consolas12Bold");
+            Squadron last = fleet.GetItem(2);
+
+            BattleDisplaySquadronList battle = new BattleDisplaySquadronList();
+            battle.LoadFromFleet(font, fleet, Fleet.Facing.R);
+            battle.SetSquadronSelect(last.GroupID);
+            battle.RemoveId(fleet.GetItem(0).GroupID);
+            Assert.Same(last, battle.GetItem(battle.CurIdx).SquadronValue);
+            battle.GetItem(0).SquadronValue.NumShips = 0;
+            battle.CleanSlots();
+            Assert.Same(last, battle.GetItem(battle.CurIdx).SquadronValue);
+
+            MainDisplaySquadronList main = new MainDisplaySquadronList();
+            main.LoadFromFleet(font, fleet, new Rectangle(0, 0, 300, 300));
+            main.SetSquadronSelect(last.GroupID);
+            main.RemoveId(fleet.GetItem(0).GroupID);
+            Assert.Same(last, main.GetItem(main.CurIdx).SquadronValue);
+
+            BattleDisplaySquadron shown = battle.GetItem(0);
+            shown.UpdateLocation(new Vector2(300, 200));
+            Assert.Equal(new Vector2(300, 200), shown.ShipImageLoc);
         }
 
         [Fact]
