@@ -30,6 +30,7 @@ namespace MidaRo.DelusReach {
 		private static Logger logger = LogManager.GetCurrentClassLogger();
 
 		public Rectangle BorderBox { get { return mBorderBox;} set { mBorderBox = value;} }
+		[XmlIgnore]
 		public SpriteFont FontValue { get { return mFont; } set { mFont = value; } }
 		public Color TextColor { get { return mTextColor; } set { mTextColor = value; } }
 
@@ -134,7 +135,8 @@ namespace MidaRo.DelusReach {
 		}
 		/// <summary>
 		/// Returns null for null or empty input and never changes this instance. XmlSerializer
-		/// fills only public read/write properties, so the title positions come back unset.
+		/// fills only public read/write properties and skips the font, so the font and the title
+		/// positions come back unset.
 		/// </summary>
 		public DeftSidebar FromXML(String xml) {
 			DeftSidebar p = null;
@@ -151,8 +153,8 @@ namespace MidaRo.DelusReach {
 		}
 		public bool WriteFile(string fileName) {
 			try {
-				StreamWriter outFile = new StreamWriter(fileName);
 				string xml = ToXML();
+				StreamWriter outFile = new StreamWriter(fileName);
 				outFile.Write(xml);
 				outFile.Close();
 			}

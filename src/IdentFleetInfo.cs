@@ -130,7 +130,9 @@ namespace MidaRo.DelusReach
         public Rectangle BorderBox { get { return mBorderBox; } set { mBorderBox = value; } }
         private Rectangle mBorderBox;
 
+        [XmlIgnore]
         public SpriteFont TitleFont { get { return mTitleFont; } set { mTitleFont = value; } }
+        [XmlIgnore]
         public SpriteFont ItemFont { get { return mItemFont; } set { mItemFont = value; } }
         public Color TitleTextColor { get { return mTitleTextColor; } set { mTitleTextColor = value; } }
         public Color ItemTextColor { get { return mItemTextColor; } set { mItemTextColor = value; } }
@@ -271,9 +273,9 @@ namespace MidaRo.DelusReach
             {
                 // Use helper function to correctly serialize this class
                 MemoryStream stream1 = new MemoryStream();
-                // XmlSerializer writes only public read/write members: the border box, fonts and
-                // colours. The fleet strings, locations and picture are private, so they are not
-                // saved or restored.
+                // XmlSerializer writes only public read/write members: the border box and colours.
+                // The fonts are skipped, and the fleet strings, locations and picture are private,
+                // so they are not saved or restored.
                 XmlSerializer xs = new XmlSerializer(typeof(IdentFleetSidebar));
                 XmlTextWriter writer = new XmlTextWriter(stream1, Encoding.UTF8);
                 writer.Formatting = Formatting.Indented;
@@ -337,8 +339,8 @@ namespace MidaRo.DelusReach
             try
             {
                 // StreamWriter replaces any existing file at this path.
-                StreamWriter fl = new StreamWriter(fileName);
                 string sout = ToXML();
+                StreamWriter fl = new StreamWriter(fileName);
                 fl.Write(sout);
                 fl.Close();
             }
@@ -535,9 +537,12 @@ namespace MidaRo.DelusReach
             if ((idx < 0) || (mTheList == null))
                 return false;
 
-            // The selection is cleared when the selected fleet itself is removed.
+            // The selection is cleared when the selected fleet itself is removed, and moves down
+            // with its fleet when an earlier one is removed.
             if (idx == mCurIdx)
                 mCurIdx = -1;
+            else if (idx < mCurIdx)
+                mCurIdx--;
 
             MainDisplayFleet mp = this.GetItem(idx);
             // Removes the first element equal to this item, then refreshes the status of the

@@ -86,10 +86,12 @@ namespace MidaRo.DelusReach {
 			get { return mBorderBox; }
 			set { mBorderBox = value; }
 		}
+		[XmlIgnore]
 		public SpriteFont TitleFont {
 			get { return mTitleFont; }
 			set { mTitleFont = value; }
 		}
+		[XmlIgnore]
 		public SpriteFont ItemFont {
 			get { return mItemFont; }
 			set { mItemFont = value; }
@@ -428,8 +430,8 @@ namespace MidaRo.DelusReach {
 		}
 
 		/// <summary>
-		/// Copies references, so fonts, player, star, picture and button are shared with the
-		/// source.
+		/// Copies references, so fonts, player, star, picture, button and spending bars are shared
+		/// with the source.
 		/// </summary>
 		public void Set(IdentSysSidebar from) {
 			mTitleFont = from.mTitleFont;			
@@ -442,6 +444,8 @@ namespace MidaRo.DelusReach {
 			mSysNameLoc = from.mSysNameLoc;
 			mPlayer = from.mPlayer;
 			mStar = from.mStar;
+			mShowBars = from.mShowBars;
+			mButtonType = from.mButtonType;
 
 			mSysPic = from.mSysPic;
 			mSysPicLoc = from.mSysPicLoc;
@@ -467,6 +471,13 @@ namespace MidaRo.DelusReach {
 			mSpendTitleLoc = from.mSpendTitleLoc;
 			mSpendGrow = from.mSpendGrow;
 			mSpendGrowLoc = from.mSpendGrowLoc;
+			mSpendShip = from.mSpendShip;
+			mSpendShipLoc = from.mSpendShipLoc;
+			mSpendTech = from.mSpendTech;
+			mSpendTechLoc = from.mSpendTechLoc;
+			mGrowBar = from.mGrowBar;
+			mShipBar = from.mShipBar;
+			mTechBar = from.mTechBar;
 		}
 
 		public override string ToString() {
@@ -554,8 +565,8 @@ namespace MidaRo.DelusReach {
 
 		public bool WriteFile(string fileName) {
 			try {
-				StreamWriter cWrStream = new StreamWriter(fileName);
 				string cNewIt = ToXML();
+				StreamWriter cWrStream = new StreamWriter(fileName);
 				cWrStream.Write(cNewIt);
 				cWrStream.Close();
 			} catch (System.Exception cExc) {
@@ -709,14 +720,15 @@ namespace MidaRo.DelusReach {
 		}
 
 		/// <summary>
-		/// mSysPic and both fonts are drawn without null checks, so SetBarValues and a font-setting
-		/// constructor must come first.
+		/// Both fonts are drawn without null checks, so a font-setting constructor must come first.
+		/// A null mSysPic is left out.
 		/// </summary>
 		public void Draw(GameTime gameTime, SpriteBatch aSpriteBatch) {
 			aSpriteBatch.DrawString(mTitleFont, mSysName, mSysNameLoc, mTitleTextColor);
 	
 			aSpriteBatch.Draw(Utility.mTextureList.GetTexture2D("black"), mSysPicBox, Color.White);
-			aSpriteBatch.Draw(mSysPic, mSysPicLoc, Color.White);
+			if (mSysPic != null)
+				aSpriteBatch.Draw(mSysPic, mSysPicLoc, Color.White);
 			aSpriteBatch.DrawString(mItemFont, mSysType, mSysTypeLoc, Color.White);
 			aSpriteBatch.DrawString(mItemFont, mPopMax, mPopMaxLoc, Color.White);
 			aSpriteBatch.DrawString(mTitleFont, mInfoLine1, mInfoLine1Loc, mTitleTextColor);
@@ -741,12 +753,14 @@ namespace MidaRo.DelusReach {
 		public void SetBarValues(StarItem aItem, Player aPlayer, bool aRelocMode) {
 			//Set values for spending bars and system info
 			GmSprite cSSprite = aItem.GetSprite(aPlayer);
-			// A null sprite is only logged; the dereference of cSSprite.Tx below then throws.
+			// A null sprite is logged and leaves the report without a picture.
 			if (cSSprite==null)
-				logger.Error(CLASS_NAME + ".SetBarValues: sprite is null, crash imminent");
+				logger.Error(CLASS_NAME + ".SetBarValues: sprite is null, no picture shown");
 			mStar = aItem;
 			mSysName = aItem.StarName;		
-			mSysPic = MyGraphics.CopyTexture2D(cSSprite.Tx, 
+			mSysPic = null;
+			if (cSSprite != null)
+				mSysPic = MyGraphics.CopyTexture2D(cSSprite.Tx, 
 					new Rectangle (0, 0, cSSprite.Tx.Width, cSSprite.Tx.Height), 2);
 			mPlayer = aPlayer;
 

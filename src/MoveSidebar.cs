@@ -174,20 +174,22 @@ namespace MidaRo.DelusReach
       {
       aSpriteBatch.DrawString(mTitleFont, TITLE, mTitleLoc, mTextColor);
       mDisplaySquadronList.Draw(gameTime, aSpriteBatch, mStarImage);
-      mCancelButton.Draw(gameTime, aSpriteBatch);
-      mAcceptButton.Draw(gameTime, aSpriteBatch);
+      if (mCancelButton != null)
+        mCancelButton.Draw(gameTime, aSpriteBatch);
+      if (mAcceptButton != null)
+        mAcceptButton.Draw(gameTime, aSpriteBatch);
       } // Draw
     // ------------------------------ Mouse Handling ------------------------------
     public void GetMouseArea(MouseState aMouseState, out int newX, out int newY)
       {
       // Cancel and Accept are tested before the rows, so they win if a row's area overlaps them.
-      if (mCancelButton.LocInButton(aMouseState.X, aMouseState.Y))
+      if ((mCancelButton != null) && mCancelButton.LocInButton(aMouseState.X, aMouseState.Y))
         {
         newX = B_CANCEL;
         newY = -1;
         return;
         }
-      if (mAcceptButton.LocInButton(aMouseState.X, aMouseState.Y))
+      if ((mAcceptButton != null) && mAcceptButton.LocInButton(aMouseState.X, aMouseState.Y))
         {
         newX = B_ACCEPT;
         newY = -1;
@@ -232,8 +234,10 @@ namespace MidaRo.DelusReach
         ClearGroupExisting(aCurrentX, aCurrentY);
         return;
         }
-      mCancelButton.ClearExisting(aCurrentX, 0);
-      mAcceptButton.ClearExisting(aCurrentX, 0);
+      if (mCancelButton != null)
+        mCancelButton.ClearExisting(aCurrentX, 0);
+      if (mAcceptButton != null)
+        mAcceptButton.ClearExisting(aCurrentX, 0);
       if ((mDisplaySquadronList == null) || (mDisplaySquadronList.GetCount() < 1))
         return;
       // The four arrow buttons are one shared set, not one per row, so each pass clears the same
@@ -326,31 +330,35 @@ namespace MidaRo.DelusReach
       yLoc += 10;
       // hhh keeps Accept on the same row as Cancel.
       hhh = yLoc;
-      mCancelButton.MoveTo(xLoc, yLoc);
+      if (mCancelButton != null)
+        mCancelButton.MoveTo(xLoc, yLoc);
       // Accept is right-aligned, leaving a 10-pixel margin inside the box edge.
-      xLoc = mBorderBox.X + mBorderBox.Width - ((SurfaceItem)mAcceptButton).ScreenAreaValue.Width - 10;
-      yLoc = hhh;
-      mAcceptButton.MoveTo(xLoc, yLoc);
+      if (mAcceptButton != null)
+        {
+        xLoc = mBorderBox.X + mBorderBox.Width - ((SurfaceItem)mAcceptButton).ScreenAreaValue.Width - 10;
+        yLoc = hhh;
+        mAcceptButton.MoveTo(xLoc, yLoc);
+        }
       } // PlacePieces
     // ------------------------------ Helper Methods ------------------------------
     private void ClearGroupExisting(int aCurrentX, int aCurrentY)
       {
-      if (aCurrentX == B_ABACK)
+      if (aCurrentY == B_ABACK)
         {
         mABackArrow.ClearExisting(aCurrentX, aCurrentY);
         return;
         }
-      if (aCurrentX == B_BACK)
+      if (aCurrentY == B_BACK)
         {
         mBackArrow.ClearExisting(aCurrentX, aCurrentY);
         return;
         }
-      if (aCurrentX == B_FORW)
+      if (aCurrentY == B_FORW)
         {
         mForwArrow.ClearExisting(aCurrentX, aCurrentY);
         return;
         }
-      if (aCurrentX == B_AFORW)
+      if (aCurrentY == B_AFORW)
         {
         mAForwArrow.ClearExisting(aCurrentX, aCurrentY);
         return;
@@ -475,9 +483,12 @@ namespace MidaRo.DelusReach
       mItemFont = from.mItemFont;
       mTextColor = from.mTextColor;
       mBorderBox = from.mBorderBox;
+      mTitleLoc = from.mTitleLoc;
       // The squadron list is shared with the source, not copied, so changes to one sidebar's list
-      // show in the other.
+      // show in the other. So are the fleet and the star image.
       mDisplaySquadronList = from.mDisplaySquadronList;
+      mFleet = from.mFleet;
+      mStarImage = from.mStarImage;
       } // Set
     public override String ToString()
       {

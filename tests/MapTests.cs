@@ -1,6 +1,8 @@
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using MidaRo.ScXnaLib;
 using Xunit;
 
@@ -76,6 +78,14 @@ namespace MidaRo.DelusReach.Tests {
         /// <summary>A point of the view that lies away from every star and fleet.</summary>
         private static Point EmptyViewPoint() {
             return new Point(Utility.mViewArea.Right - 5, Utility.mViewArea.Y + 5);
+        }
+
+        /// <summary>Draws with a sprite batch of the game's own device, as a frame does.</summary>
+        private void DrawOnce(System.Action<SpriteBatch> aDraw) {
+            SpriteBatch batch = new SpriteBatch(mFix.Game.GraphicsDevice);
+            batch.Begin();
+            aDraw(batch);
+            batch.End();
         }
 
         [Fact]
@@ -458,6 +468,83 @@ namespace MidaRo.DelusReach.Tests {
             mFix.MoveTo(accept.ScreenAreaValue.Center.X, accept.ScreenAreaValue.Bottom + 200);
             Assert.False(mFix.Field<bool>(accept, "mIsHighlighted"));
             Assert.Equal("", Main<string>("mHelpLine1"));
+        }
+
+        [Fact]
+        public void SystemReportCopiesAndStarsWithoutPicture() {
+            mFix.StartAtOrders(2);
+            StarItem avalon = Star("Avalon");
+            mFix.Click(ScreenOf(avalon));
+            // A copy keeps the button's kind and the spending bars: a relocate click starts relocation.
+            IdentSysSidebar copy = new IdentSysSidebar(SysSide());
+            Assert.True(mFix.Field<bool>(copy, "mShowBars"));
+            DrawOnce(batch => copy.Draw(new GameTime(), batch));
+            Assert.Equal(IdentSysSidebar.B_RELOC, copy.MouseClick(IdentSysSidebar.B_RELOC, IdentSysSidebar.INVALID, false));
+            Assert.False(avalon.IsColonizing);
+
+            // A star with no sprite is reported with no picture.
+            StarItem miran = Star("Miran");
+            miran.StarSpriteValue = null;
+            miran.PlanetSpriteValue = null;
+            mFix.Click(ScreenOf(miran));
+            Assert.Equal("Miran", mFix.Field<string>(SysSide(), "mSysName"));
+            Assert.Null(mFix.Field<Texture2D>(SysSide(), "mSysPic"));
+            mFix.Game.RunOneFrame();
+        }
+
+        [Fact]
+        public void MoveSidebarCopyAndOneWithoutCancelOrAccept() {
+            mFix.StartAtOrders(1);
+            Fleet home = FleetAt(Star("Avalon"), Player.SideColor.BLUE);
+            mFix.Click(ScreenOf(home));
+            MoveSidebar copy = new MoveSidebar(MoveSide());
+            Assert.Equal(mFix.Field<Vector2>(MoveSide(), "mTitleLoc"), mFix.Field<Vector2>(copy, "mTitleLoc"));
+            DrawOnce(batch => copy.Draw(new GameTime(), batch));
+
+            // Cancel and Accept may be left out: the rest is laid out, drawn and pointed at.
+            MyImageButton arrow = mFix.Field<MyImageButton>(MoveSide(), "mBackArrow");
+            MoveSidebar bare = new MoveSidebar(home, arrow, arrow, arrow, arrow, null, null,
+                MoveSide().TitleFont, MoveSide().ItemFont, Color.Blue, MoveSide().BorderBox);
+            DrawOnce(batch => bare.Draw(new GameTime(), batch));
+            int x, y;
+            bare.GetMouseArea(new MouseState(1, 1, 0, ButtonState.Released, ButtonState.Released,
+                ButtonState.Released, ButtonState.Released, ButtonState.Released), out x, out y);
+            Assert.Equal(MoveSidebar.INVALID, x);
+            bare.ClearExisting(x, y);
+        }
+
+        [Fact]
+        public void SidebarsWriteAndReadTheirSettings() {
+            mFix.StartAtOrders(1);
+            string file = Path.GetTempFileName();
+            try {
+                DeftSidebar deft = Main<DeftSidebar>("mDeftSidebar");
+                DeftSidebar deftRead = new DeftSidebar();
+                Assert.True(deft.WriteFile(file));
+                Assert.True(deftRead.ReadFile(file));
+                Assert.Equal(deft.BorderBox, deftRead.BorderBox);
+                Assert.Equal(deft.TextColor, deftRead.TextColor);
+                IdentSysSidebar sysRead = new IdentSysSidebar();
+                Assert.True(SysSide().WriteFile(file));
+                Assert.True(sysRead.ReadFile(file));
+                Assert.Equal(SysSide().BorderBox, sysRead.BorderBox);
+                IdentFleetSidebar fleetRead = new IdentFleetSidebar();
+                Assert.True(Main<IdentFleetSidebar>("mIdentFleetSidebar").WriteFile(file));
+                Assert.True(fleetRead.ReadFile(file));
+                Assert.Equal(Main<IdentFleetSidebar>("mIdentFleetSidebar").ItemTextColor, fleetRead.ItemTextColor);
+            } finally {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void RemovingAnEarlierFleetKeepsTheSelection() {
+            mFix.StartAtOrders(1);
+            MainDisplayFleetList shown = Shown();
+            MainDisplayFleet last = shown.GetItem(shown.GetCount() - 1);
+            shown.SetFleetSelect(last.DisplayFleetID);
+            Assert.True(shown.RemoveId(shown.GetItem(0).DisplayFleetID));
+            Assert.Same(last, shown.GetItem(shown.CurIdx));
         }
     }
 }
