@@ -240,7 +240,7 @@ namespace MidaRo.DelusReach
     { //===== ToXML =====
       try
       { XmlSerializer tSerializer = new XmlSerializer(typeof(Alliance));
-        TextWriter tTextWriter = new StringWriter();
+        TextWriter tTextWriter = new IdLibrary.Utf8StringWriter();
 
         tSerializer.Serialize(tTextWriter, this);
         return tTextWriter.ToString();
@@ -281,7 +281,7 @@ namespace MidaRo.DelusReach
     public bool WriteFile(string fileName)
     { //===== WriteFile =====
       try
-      { StreamWriter tFile = new StreamWriter(fileName);
+      { using StreamWriter tFile = new StreamWriter(fileName);
         tFile.Write(this.ToXML());
         tFile.Close();
       }
@@ -299,11 +299,10 @@ namespace MidaRo.DelusReach
     //************************************************************
     public bool ReadFile(string fileName, Boolean translateClear)
     { //===== ReadFile =====
-      StreamReader tFile;
       String tText;
 
       try
-      { tFile = new StreamReader(fileName);
+      { using StreamReader tFile = new StreamReader(fileName);
         tText = tFile.ReadToEnd();
         tFile.Close();
         // An empty file makes FromXML return null, and Set then throws. Like a missing file or bad

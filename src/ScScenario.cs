@@ -461,7 +461,7 @@ namespace MidaRo.DelusReach
 		{
 			try
 			{
-				StreamWriter sw = new StreamWriter(fileName);
+				using StreamWriter sw = new StreamWriter(fileName);
 				sw.Write(ToXML()); 
 				sw.Close();
 			}
@@ -480,7 +480,7 @@ namespace MidaRo.DelusReach
 		{
 			try
 			{
-				StreamReader sr = new StreamReader(fileName);
+				using StreamReader sr = new StreamReader(fileName);
 				string data = sr.ReadToEnd(); 
 				sr.Close();
  
@@ -826,10 +826,10 @@ namespace MidaRo.DelusReach
 		{
 			try
 			{
-				// A plain StringWriter reports UTF-16, so the XML declaration says utf-16, while
-				// WriteFile stores the text with the StreamWriter default of UTF-8.
+				// Utf8StringWriter makes the XML declaration say utf-8, the StreamWriter default
+				// that WriteFile stores the text with.
 				XmlSerializer serializer = new XmlSerializer(typeof(ScenParam));
-				StringWriter textWriter = new StringWriter();
+				StringWriter textWriter = new Utf8StringWriter();
 			 
 				serializer.Serialize(textWriter, this);
 				return textWriter.ToString(); 
@@ -870,7 +870,7 @@ namespace MidaRo.DelusReach
 		{
 			try
 			{
-				StreamWriter sw = new StreamWriter(fileName);
+				using StreamWriter sw = new StreamWriter(fileName);
 				sw.Write(ToXML()); 
 				sw.Close();
 			}
@@ -889,7 +889,7 @@ namespace MidaRo.DelusReach
 		{
 			try
 			{
-				StreamReader sr = new StreamReader(fileName);
+				using StreamReader sr = new StreamReader(fileName);
 				string data = sr.ReadToEnd(); 
 				sr.Close();
 				Set(FromXML(data));

@@ -244,7 +244,7 @@ namespace MidaRo.DelusReach
       try {
         MemoryStream stream = new MemoryStream();
         XmlSerializer m = new XmlSerializer(typeof(Scenario));
-        XmlTextWriter w = new XmlTextWriter(stream, Encoding.UTF8);
+        XmlTextWriter w = new XmlTextWriter(stream, new UTF8Encoding(false));
         w.Formatting = Formatting.Indented;
         w.Indentation = 2;
         m.Serialize(w, this);
@@ -311,7 +311,7 @@ namespace MidaRo.DelusReach
     {
       try
       {
-        StreamWriter w = new StreamWriter(fileName);
+        using StreamWriter w = new StreamWriter(fileName);
         w.Write(ToXML());
         w.Close();
       }
@@ -334,7 +334,7 @@ namespace MidaRo.DelusReach
     {
       try
       {
-        StreamReader r = new StreamReader(fileName);
+        using StreamReader r = new StreamReader(fileName);
         String xml = r.ReadToEnd();
         r.Close();
         Set(FromXML(xml));

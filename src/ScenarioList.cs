@@ -208,7 +208,7 @@ namespace MidaRo.DelusReach
                 MemoryStream memStream = new MemoryStream();
                 XmlSerializer serializer = new XmlSerializer(typeof(ScenarioList));
                 XmlTextWriter xmlWriter = new XmlTextWriter(memStream,
-                    System.Text.Encoding.UTF8);
+                    new System.Text.UTF8Encoding(false));
                 xmlWriter.Formatting = Formatting.Indented;
                 xmlWriter.Indentation = 2;
                 serializer.Serialize(xmlWriter, this);

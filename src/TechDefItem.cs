@@ -300,7 +300,7 @@ namespace MidaRo.DelusReach
         {
             try
             {
-                StreamWriter fs = new StreamWriter(fileName);
+                using StreamWriter fs = new StreamWriter(fileName);
                 fs.Write(this.ToXML());
                 fs.Close();
             }
@@ -316,7 +316,7 @@ namespace MidaRo.DelusReach
         {
             try
             {
-                StreamReader sr = new StreamReader(fileName);
+                using StreamReader sr = new StreamReader(fileName);
                 string xml = sr.ReadToEnd();
                 sr.Close();
                 // An empty file makes FromXML return null, so Set throws here and the method

@@ -309,7 +309,7 @@ namespace MidaRo.DelusReach {
             try {
                 // Any exception, including one from ToXML, is logged at Info level and reported as
                 // false.
-                System.IO.StreamWriter writer = new System.IO.StreamWriter(fileName);
+                using System.IO.StreamWriter writer = new System.IO.StreamWriter(fileName);
                 writer.Write(ToXML());
                 writer.Close();
             } catch (Exception e) {
@@ -329,7 +329,7 @@ namespace MidaRo.DelusReach {
         /// <returns>False for failure, true for success.</returns>
         public bool ReadFile(string fileName) {
             try {
-                System.IO.StreamReader reader = new System.IO.StreamReader(fileName);
+                using System.IO.StreamReader reader = new System.IO.StreamReader(fileName);
                 string buffer = reader.ReadToEnd();
                 reader.Close();
                 // An empty file makes FromXML return null, and Set then throws, so ReadFile

@@ -116,6 +116,15 @@ namespace MidaRo.DelusReach.Tests {
         }
 
         [Fact]
+        public void GameXmlStringsReadBack() {
+            mFix.StartNewGame(1);
+            string xml = LiveGame();
+            Assert.Equal(xml, new Scenario().FromXML(xml).ToXML());
+            Assert.Equal(Utility.mScenarioList.GetCount(), Utility.mScenarioList.FromXML(Utility.mScenarioList.ToXML()).GetCount());
+            Assert.Equal(Utility.mAllList.GetCount(), Utility.mAllList.FromXML(Utility.mAllList.ToXML()).GetCount());
+        }
+
+        [Fact]
         public void SaveRefusesAnEmptyNameAndOverwritesAPickedSave() {
             string file = "Scenarios/picked.sav";
             try {

@@ -297,7 +297,7 @@ public class AllianceList
 		{
 			var stream = new MemoryStream();
 			var serializer = new XmlSerializer(typeof(AllianceList));
-			XmlTextWriter xmlTextWriter = new XmlTextWriter(stream, Encoding.UTF8);
+			XmlTextWriter xmlTextWriter = new XmlTextWriter(stream, new UTF8Encoding(false));
 			// Indentation only makes the saved file readable; it does not change what FromXML
 			// accepts.
 			xmlTextWriter.Formatting = Formatting.Indented;
@@ -372,7 +372,7 @@ public class AllianceList
 		{
 			// An existing file is overwritten. Any failure, in serializing or in I/O, is logged
 			// and reported only as false.
-			StreamWriter sw = new StreamWriter(fileName);
+			using StreamWriter sw = new StreamWriter(fileName);
 			string x = ToXML();  
 			sw.Write(x);
 			sw.Close();
@@ -393,7 +393,7 @@ public class AllianceList
 	{
 		try
 		{
-			StreamReader sr = new StreamReader(fileName);
+			using StreamReader sr = new StreamReader(fileName);
 			string xml = sr.ReadToEnd();
 			sr.Close();
 			var al = FromXML(xml);  

@@ -326,7 +326,7 @@ public class TechnologyItem
 		try
 		{
 			// An existing file is overwritten. Failures here are logged at Info level, not Error.
-			StreamWriter sw = new StreamWriter(fileName);
+			using StreamWriter sw = new StreamWriter(fileName);
 			string x = ToXML();  
 			sw.Write(x);
 			sw.Close();
@@ -347,7 +347,7 @@ public class TechnologyItem
 	{
 		try
 		{
-			StreamReader sr = new StreamReader(fileName);
+			using StreamReader sr = new StreamReader(fileName);
 			string xml = sr.ReadToEnd();
 			sr.Close();
 			TechnologyItem fi = FromXML(xml);  

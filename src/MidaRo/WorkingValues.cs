@@ -215,7 +215,7 @@ namespace MidaRo {
             public String ToXML() {
                 try {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(WorkingValues));
-                    StringWriter textWriter = new StringWriter();
+                    StringWriter textWriter = new IdLibrary.Utf8StringWriter();
                     xmlSerializer.Serialize(textWriter, this);
                     return textWriter.ToString();
                 }
@@ -251,7 +251,7 @@ namespace MidaRo {
             /// </summary>
             public bool WriteFile(string fileName) {
                 try {
-                    StreamWriter sw = new StreamWriter(fileName);
+                    using StreamWriter sw = new StreamWriter(fileName);
                     sw.Write(ToXML());
                     sw.Close();
                 } catch (Exception ex) {
@@ -267,7 +267,7 @@ namespace MidaRo {
             /// </summary>
             public bool ReadFile(string fileName, bool translateClear) {
                 try {
-                    StreamReader sr = new StreamReader(fileName);
+                    using StreamReader sr = new StreamReader(fileName);
                     String line = sr.ReadToEnd(); ;
                     sr.Close();
                     Set(FromXML(line));
