@@ -280,8 +280,8 @@ namespace MidaRo.DelusReach
                 "ECompleted=[" + mECompleted + "]"
             );
 
-            // make the fleet list Logit itself, with an increased indent level
-            mEflist.Logit(aLevel, aIndent + "  ", "EfList:", aDepth);
+            // append the fleet list's own text, with an increased indent level
+            sb.AppendLine(mEflist.LogitDetailToString(aLevel, aIndent + "  ", "EfList:", aDepth));
 
             // close off this item
             sb.AppendLine(aIndent + "    " + "End of EventItem");
@@ -564,6 +564,11 @@ namespace MidaRo.DelusReach
             if (n > numPlayers)
             {
                 n = numPlayers;
+            }
+            // a negative Eint finds no candidate, as zero does
+            if (n < 0)
+            {
+                n = 0;
             }
 
             // get a list of the n largest players

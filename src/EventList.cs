@@ -256,8 +256,8 @@ namespace MidaRo.DelusReach
 		//--------------------------------------------------------------------------------
 		//-> EventList
 		public EventItem GetCurEventItem() {
-			// A CurIdx at or past the count gives null instead of throwing.
-			if (mCurIdx >= this.mEvList.Count) {
+			// No current event (CurIdx -1) or a CurIdx at or past the count gives null instead of throwing.
+			if (mCurIdx < 0 || mCurIdx >= this.mEvList.Count) {
                 return null;
             }
             return GetItem(mCurIdx);

@@ -85,10 +85,15 @@ namespace MidaRo.DelusReach
                 return false;
             }
             // If the removed fleet was the selected one, the selection is cleared so it never
-            // points at the fleet that slides into its slot.
+            // points at the fleet that slides into its slot. An earlier fleet's removal moves the
+            // selected one down a slot, so the index follows it.
             if (tempInt == mCurIdx)
             {
                 mCurIdx = INVALID;
+            }
+            else if (tempInt < mCurIdx)
+            {
+                mCurIdx--;
             }
             Fleet item = GetItem(tempInt);
             mTheList.Remove(item);
@@ -372,8 +377,16 @@ namespace MidaRo.DelusReach
             // so the object in the list keeps its identity.
             aTo.MergeFleet(ref tempFleet, aFrom);
             // Removing aFrom only moves later entries down. When aFromIdx is greater than aToIdx,
-            // aTo keeps its index.
+            // aTo keeps its index. The selection moves down with them, and is cleared when it was aFrom.
             mTheList.Remove(aFrom);
+            if (aFromIdx == mCurIdx)
+            {
+                mCurIdx = INVALID;
+            }
+            else if (aFromIdx < mCurIdx)
+            {
+                mCurIdx--;
+            }
 
             // copy new to into new idx!
             aTo.Set(tempFleet);
@@ -530,10 +543,10 @@ namespace MidaRo.DelusReach
                 return false;
             }
 
-            bool rmSuccess = gl2.RemoveId(10);
+            bool rmSuccess = gl2.RemoveId(2);
             if (!rmSuccess)
             {
-                logger.Error(CLASS_NAME + ".Tester: gl2.RemoveId(" + tempInt + ") failed, returning false");
+                logger.Error(CLASS_NAME + ".Tester: gl2.RemoveId(2) failed, returning false");
                 return false;
             }
             gl2.Logit(LogLevel.Info, "  ", CLASS_NAME + ".Tester:5: After remove, gl2:", IdLibrary.LogDocDepth.MODERATE);

@@ -664,7 +664,7 @@ namespace MidaRo.DelusReach
                   // only when a next level is defined.
                   if ( nextTech != null && ( us.CurLevelValue * 2 ) < lowest )
                      {
-                     lowest = us.CurLevelValue;
+                     lowest = us.CurLevelValue * 2;
                      best = us;
                      }
                   }

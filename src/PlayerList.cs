@@ -244,9 +244,9 @@ namespace MidaRo.DelusReach
 				return false;
 			}
 			// Try to Find items that don't exist
-            int idxBad = gl2.FindSide(Player.SideColor.RED);	// should be -1
+            int idxBad = gl2.FindSide(Player.SideColor.GREEN);	// should be -1
 			if (idxBad >= 0) {
-				logger.Error("Tester: FindName(RED) succeeded, returning false");
+				logger.Error("Tester: FindSide(GREEN) succeeded, returning false");
 				return false;
 			}
 			// Remove item

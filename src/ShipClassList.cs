@@ -134,8 +134,8 @@ namespace MidaRo.DelusReach
         /// <returns>the item or null</returns>
         public ShipClassItem GetItem(int idx)
         {
-            // Only the upper bound is checked: an index at or past Count yields null.
-            if (idx < mTheList.Count)
+            // An index below 0 or at or past Count yields null.
+            if (idx >= 0 && idx < mTheList.Count)
             {
                 return mTheList[idx];
             }

@@ -179,8 +179,8 @@ namespace MidaRo.DelusReach
 
       // Whole ships lost are counted against the full class HP, and only the remainder hits the
       // first ship's current HP. Example: max HP 10, 5 ships, current HP 4, damage 25 gives 2 lost
-      // and a remainder of 5. Then 4 - 5 = -1, so a third ship is lost and the next ship starts at
-      // 10, leaving 2 ships. The extra 1 point goes nowhere. A class max HP of zero throws
+      // and a remainder of 5. Then 4 - 5 = -1, so a third ship is lost and the extra 1 point carries
+      // onto the next ship, which is left at 9, leaving 2 ships. A class max HP of zero throws
       // DivideByZeroException.
       tNumLost = aDamage / tMaxHp;
       tRemainder = aDamage % tMaxHp;
@@ -191,7 +191,7 @@ namespace MidaRo.DelusReach
       else
       { this.mCurrentHp -= tRemainder;
         if (this.mCurrentHp <= 0)
-        { this.mCurrentHp = tMaxHp;
+        { this.mCurrentHp += tMaxHp;
           tNumLost++;
         }
       }

@@ -460,7 +460,7 @@ namespace MidaRo.DelusReach
             sb.AppendLine(aIndent + "    GrowPercent=" + mGrowPercent + ", ShipPercent=" + mShipPercent +
                           ", TechPercent=" + mTechPercent);
             sb.AppendLine(aIndent + "    GrowStored=" + mGrowStored + ", ShipStored=" + mShipStored);
-            sb.AppendLine(aIndent + "    Messages='" + mMessages.ToString() + "'");
+            sb.AppendLine(aIndent + "    Messages='" + string.Join(", ", mMessages) + "'");
             sb.AppendLine(aIndent + "    End of StarItem");
             return sb.ToString();
         }
@@ -495,6 +495,7 @@ namespace MidaRo.DelusReach
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(StarItem));
                 item = (StarItem)serializer.Deserialize(new StringReader(xml));
+                item.Uncompress();
             }
             catch (Exception e)
             {
@@ -615,6 +616,7 @@ namespace MidaRo.DelusReach
             try
             {
                 StreamWriter sw = new StreamWriter(fileName);
+                this.Compress();
                 sw.Write(ToXML());              // use default Encoding (UTF8)
                 sw.Close();
             }
@@ -1156,16 +1158,16 @@ namespace MidaRo.DelusReach
             if (mExploredBy.Count > 0)
                 return;
 
-            // Jitters the position by -20 to +19 in each axis. The sprites here use the raw
-            // position, not MapToScreenPos as in Set.
+            // Jitters the position by -20 to +19 in each axis. The sprites are placed at its
+            // MapToScreenPos, as in Set.
             mX = mX + Utility.random.Next(40) - 20;
             mY = mY + Utility.random.Next(40) - 20;
             mStarColor = GetRandomStarColor();
             String texName = StarColorToTxContent(mStarColor);
-            mStarSprite = new GmSprite(new Vector2(mX, mY), Utility.mTextureList.GetTexture2D(texName), mStarName);
+            mStarSprite = new GmSprite(Utility.MapToScreenPos(new Vector2(mX, mY)), Utility.mTextureList.GetTexture2D(texName), mStarName);
             mPlanetType = GenPlanetFromStar(mStarColor);
             texName = PlanetTypeToTxContent(mPlanetType, false);
-            mPlanetSprite = new GmSprite(new Vector2(mX, mY), Utility.mTextureList.GetTexture2D(texName), mStarName);
+            mPlanetSprite = new GmSprite(Utility.MapToScreenPos(new Vector2(mX, mY)), Utility.mTextureList.GetTexture2D(texName), mStarName);
             GeneratePopulation();
             this.Compress();
             this.Logit(NLog.LogLevel.Debug, "  ", "SetupUnexploredStar:", IdLibrary.LogDocDepth.MODERATE);
@@ -1460,10 +1462,10 @@ namespace MidaRo.DelusReach
             {
                 if (perc[loop] < 1)
                     continue;
-                // The running total uses >=, so a roll equal to a boundary picks the earlier type.
-                // Example: yellow weights in index order are terran 10, ocean 15, so a roll of 10
-                // gives TERRAN and 11 gives OCEAN.
-                if (perc[loop] + runTotal >= randomValue)
+                // The running total uses >, so each type gets as many rolls as its weight.
+                // Example: yellow weights in index order are terran 10, ocean 15, so a roll of 9
+                // gives TERRAN and 10 gives OCEAN.
+                if (perc[loop] + runTotal > randomValue)
                 {
                     return IntToPlanetType(loop);
                 }

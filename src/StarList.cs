@@ -220,6 +220,15 @@ namespace MidaRo.DelusReach
       }
 
       mTheList.RemoveAt(aIdx);
+      // The selection follows its star: cleared when that star goes, one down when an earlier one does.
+      if (aIdx == mCurIdx)
+      {
+        mCurIdx = -1;
+      }
+      else if (aIdx < mCurIdx)
+      {
+        mCurIdx--;
+      }
 
       return true;
     }
@@ -1156,7 +1165,7 @@ namespace MidaRo.DelusReach
         }
       }
 
-      if (minDist <= aMaxDist)
+      if (curStar >= 0 && minDist <= aMaxDist)
       {
         logger.Trace("NearestStar: idx=" + curStar + " (" + mTheList[curStar] + ")");
         return curStar;

@@ -209,6 +209,22 @@ namespace MidaRo.DelusReach.Tests {
         }
 
         [Fact]
+        public void RemovingOrMergingAnEarlierFleetKeepsTheSelectionOnItsFleetAndMergingItAwayClearsIt() {
+            mFix.StartAtOrders();
+            FleetList fleets = Utility.mFleetList;
+            Fleet from = NewFleet(BLUE, Star("Miran"), 5, "Lancer");
+            Fleet into = NewFleet(BLUE, Star("Miran"), 3, "Lancer");
+            Fleet picked = NewFleet(BLUE, Star("Dunmore"), 2, "Lancer");
+            fleets.SetFleetSelect(picked.FleetID);
+            fleets.RemoveId(fleets.GetItem(0).FleetID);
+            Assert.Same(picked, fleets.GetItem(fleets.CurIdx));
+            Assert.True(fleets.MergeInto(fleets.FindFleetID(from.FleetID), fleets.FindFleetID(into.FleetID)));
+            Assert.Same(picked, fleets.GetItem(fleets.CurIdx));
+            Assert.True(fleets.MergeInto(fleets.FindFleetID(picked.FleetID), fleets.FindFleetID(into.FleetID)));
+            Assert.Equal(FleetList.INVALID, fleets.CurIdx);
+        }
+
+        [Fact]
         public void EachSideTakesItsTurnInOrderAndTheRoundGrowsWhenTheOrderWraps() {
             mFix.StartAtOrders();
             List<string> starts = new List<string>();

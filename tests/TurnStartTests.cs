@@ -155,6 +155,7 @@ namespace MidaRo.DelusReach.Tests {
             EventList events = Utility.mScenarioList.GetCurScenario().EventListValue;
             Assert.Equal(new[] { true, true, true, false, false },
                 Enumerable.Range(events.GetCount() - 5, 5).Select(i => events.GetItem(i).ECompleted));
+            Assert.Null(events.GetCurEventItem());
         }
 
         [Fact]
@@ -218,6 +219,76 @@ namespace MidaRo.DelusReach.Tests {
             Assert.Equal(classes + 1, Utility.mClassList.GetCount());
             Fleet greenHome = Utility.mFleetList.GetFleetID(3);
             Assert.Equal(greenHome.CurrentPos, greenHome.DestPos);
+        }
+
+        [Fact]
+        public void InAdvancedGamesTerraformCompetesForResearchAtTwiceItsLevel() {
+            mFix.StartNewGame(2);
+            // Red's terraform comes first in its list: at level 2 it counts as 4, so ATK at 3 is lower.
+            TechnologyList techs = P(RED).TechnologiesValue;
+            TechnologyItem terraform = techs.GetTechType(TechDefItem.TechType.TERRAFORM);
+            techs.TheListValue.Remove(terraform);
+            techs.TheListValue.Insert(0, terraform);
+            foreach (TechnologyItem t in techs.TheListValue)
+                t.CurLevelValue = t == terraform ? 2 : 3;
+            techs.CurrentAreaValue = TechDefItem.TechType.TERRAFORM;
+            RunToBluesOrders();
+            EndTurn();
+            Assert.True(mFix.RunUntil(() => Utility.mAllList.GetCurPlayer() == P(RED) && Phase == WorkingValues.TurnPhase.MOVEMENT));
+            Assert.Equal(TechDefItem.TechType.ATK, techs.CurrentAreaValue);
+        }
+
+        [Fact]
+        public void AStarWrittenToAFileReadsBackWithItsDataAndANewStarsSpritesSitOnTheMap() {
+            NewGame();
+            RunToBluesOrders();
+            // Avalon has grown since the scenario was loaded.
+            StarItem avalon = Star("Avalon");
+            string file = System.IO.Path.GetTempFileName();
+            Assert.True(avalon.WriteFile(file));
+            StarItem read = new StarItem();
+            Assert.True(read.ReadFile(file));
+            System.IO.File.Delete(file);
+            Assert.Equal(avalon.ToString(), read.ToString());
+            Assert.Equal(new[] { avalon.GrowPercentValue, avalon.ShipPercentValue, avalon.TechPercentValue },
+                new[] { read.GrowPercentValue, read.ShipPercentValue, read.TechPercentValue });
+
+            // An unexplored star set up for a new game has its sprites where the map draws its name.
+            StarItem star = new StarItem(300, 400);
+            star.SetupUnexploredStar();
+            Point starAt = star.StarSpriteValue.CenterPoint;
+            Point planetAt = star.PlanetSpriteValue.CenterPoint;
+            star.GenerateSprite();
+            Assert.Equal(star.StarSpriteValue.CenterPoint, starAt);
+            Assert.Equal(star.PlanetSpriteValue.CenterPoint, planetAt);
+        }
+
+        [Fact]
+        public void RemovingAStarKeepsTheSelectionOnItsStarAndTheMapStillDraws() {
+            NewGame();
+            RunToBluesOrders();
+            StarList stars = Utility.mStList;
+            StarItem picked = stars.GetItem(2);
+            stars.CurIdxValue = 2;
+            stars.RemoveAt(0);
+            Assert.Same(picked, stars.GetCurrentItem());
+            stars.CurIdxValue = stars.GetCount() - 1;
+            stars.RemoveAt(stars.GetCount() - 1);
+            Assert.Equal(-1, stars.CurIdxValue);
+            mFix.RunUntil(() => false, 1);
+        }
+
+        [Fact]
+        public void TheFleetListAndPlayerListTestersPass() {
+            // The fleet tester's IDs must not clash with a running game's fleets.
+            FleetList live = Utility.mFleetList;
+            Utility.mFleetList = new FleetList();
+            try {
+                Assert.True(FleetList.Tester());
+            } finally {
+                Utility.mFleetList = live;
+            }
+            Assert.True(PlayerList.Tester());
         }
 
         [Fact]
