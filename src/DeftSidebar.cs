@@ -116,7 +116,7 @@ namespace MidaRo.DelusReach {
 			try {
 				MemoryStream memStream = new MemoryStream();
 				XmlSerializer serializer = new XmlSerializer(typeof(DeftSidebar));
-				XmlTextWriter textWriter = new XmlTextWriter(memStream, Encoding.UTF8);
+				XmlTextWriter textWriter = new XmlTextWriter(memStream, new UTF8Encoding(false));
 				textWriter.Formatting = Formatting.Indented;
 				textWriter.Indentation = 2;
 				serializer.Serialize(textWriter, this);

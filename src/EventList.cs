@@ -175,7 +175,7 @@ namespace MidaRo.DelusReach
 			try {
 				MemoryStream memoryStream = new MemoryStream();
 				XmlSerializer xs = new XmlSerializer(typeof(EventList));
-				XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
+				XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, new UTF8Encoding(false));
 				xmlTextWriter.Formatting = Formatting.Indented;
 				xmlTextWriter.Indentation = 2;
 				xs.Serialize(xmlTextWriter, this);

@@ -277,7 +277,7 @@ namespace MidaRo.DelusReach
                 // The fonts are skipped, and the fleet strings, locations and picture are private,
                 // so they are not saved or restored.
                 XmlSerializer xs = new XmlSerializer(typeof(IdentFleetSidebar));
-                XmlTextWriter writer = new XmlTextWriter(stream1, Encoding.UTF8);
+                XmlTextWriter writer = new XmlTextWriter(stream1, new UTF8Encoding(false));
                 writer.Formatting = Formatting.Indented;
                 writer.Indentation = 2;
                 xs.Serialize(writer, this);

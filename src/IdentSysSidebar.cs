@@ -519,7 +519,7 @@ namespace MidaRo.DelusReach {
 			try {
 				MemoryStream cMemStr = new MemoryStream();
 				XmlSerializer cSer = new XmlSerializer(typeof(IdentSysSidebar));
-				XmlTextWriter cTWriter = new XmlTextWriter(cMemStr, Encoding.UTF8);
+				XmlTextWriter cTWriter = new XmlTextWriter(cMemStr, new UTF8Encoding(false));
 				cTWriter.Formatting = System.Xml.Formatting.Indented;
 				cTWriter.Indentation = 2;
 				

@@ -343,8 +343,8 @@ namespace MidaRo.DelusReach
             {
                 MemoryStream stream1 = new MemoryStream();
                 XmlSerializer serializer = new XmlSerializer(typeof(ShipClassList));
-                // XmlTextWriter with Encoding.UTF8 writes a UTF-8 byte order mark before the XML.
-                XmlTextWriter writer = new XmlTextWriter(stream1, Encoding.UTF8);
+                // An encoding without a byte order mark keeps the string readable by FromXML.
+                XmlTextWriter writer = new XmlTextWriter(stream1, new UTF8Encoding(false));
                 writer.Formatting = Formatting.Indented;
                 writer.Indentation = 2;
                 serializer.Serialize(writer, this);
@@ -368,8 +368,7 @@ namespace MidaRo.DelusReach
         /// <returns>string result</returns>
         static String UTF8ByteArrayToString(Byte[] characters)
         {
-            // GetString does not strip a leading byte order mark, so the returned text can begin
-            // with U+FEFF.
+            // GetString does not strip a leading byte order mark; ToXML writes none.
             UTF8Encoding encoding = new UTF8Encoding();
             String constructedString = encoding.GetString(characters);
             return (constructedString);

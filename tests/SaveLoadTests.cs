@@ -122,6 +122,11 @@ namespace MidaRo.DelusReach.Tests {
             Assert.Equal(xml, new Scenario().FromXML(xml).ToXML());
             Assert.Equal(Utility.mScenarioList.GetCount(), Utility.mScenarioList.FromXML(Utility.mScenarioList.ToXML()).GetCount());
             Assert.Equal(Utility.mAllList.GetCount(), Utility.mAllList.FromXML(Utility.mAllList.ToXML()).GetCount());
+            Assert.Equal(Utility.mClassList.GetCount(), Utility.mClassList.FromXML(Utility.mClassList.ToXML()).GetCount());
+            PlayerList players = Utility.mAllList.GetItem(0).PlList;
+            Assert.Equal(players.GetCount(), players.FromXML(players.ToXML()).GetCount());
+            EventList events = Utility.mScenarioList.GetCurScenario().EventListValue;
+            Assert.Equal(events.GetCount(), events.FromXML(events.ToXML()).GetCount());
         }
 
         [Fact]
